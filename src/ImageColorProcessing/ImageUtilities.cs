@@ -1,0 +1,647 @@
+using System;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.Runtime.InteropServices;
+
+namespace ImageColorProcessing
+{
+    internal class ImageUtilities // ImageProcess
+    {
+        public static System.Drawing.Bitmap ProcessImage(System.Drawing.Image image, byte amount, byte size, System.Drawing.Color color)
+        {
+            return null;
+        }
+
+        public class BitmapPredicates
+        {
+            public static bool CheckPointMap(Bitmap image, Point[,] points)
+            {
+                return true;
+            }
+
+
+            public static bool VerifyPointMap(Bitmap image, Point[,] points)
+            {
+                return true;
+            }
+
+
+            public static bool ContainsOffsets(Bitmap image, Offset[,] offsets)
+            {
+                return true;
+            }
+
+
+            public static bool IsAboveLevel(Bitmap image, short level)
+            {
+                return true;
+            }
+
+
+            public static bool CheckRatio(Bitmap image, double ratio, bool flag)
+            {
+                return true;
+            }
+
+
+            public static bool IsFlipped(Bitmap image, bool flag)
+            {
+                return true;
+            }
+
+
+            public static bool IsInRange(Bitmap image, byte value, bool flag)
+            {
+                return true;
+            }
+
+
+            public static bool IsScaled(Bitmap image, double scale)
+            {
+                return true;
+            }
+
+
+            public static bool HasBorder(Bitmap image, short size, bool flag)
+            {
+                return true;
+            }
+
+
+            public static bool HasShadow(Bitmap image, short size, bool flag)
+            {
+                return true;
+            }
+        }
+
+
+        public class BitmapAdjuster // AddNoise
+        {
+
+            // 색상들에 점을 찍어
+            // 노이즈를 만드는 함수이다.
+
+
+            /// <summary>
+            /// 이미지에 Monochromatic 노이즈를 추가한다.
+            /// </summary>
+            /// <param name="img">Processing 하고자 하는 이미지.</param>
+            /// <param name="noiseRatio">노이즈 레벨(0~1)</param>
+            /// <returns>노이즈가 추가된 이미지.</returns>
+            public static System.Drawing.Bitmap AddMonochromaticNoise(Bitmap img, float noiseRatio)
+            {
+                Random randObj = new Random(Environment.TickCount);
+
+                // The pixels are locked as 24bpp whatever the stored format, so each pixel here is
+                // exactly 3 bytes.
+                BitmapData imgData = img.LockBits(
+                    new Rectangle(0, 0, img.Width, img.Height),
+                    ImageLockMode.ReadWrite,
+                    PixelFormat.Format24bppRgb);
+
+                int rgbSum;
+                // 765 is 3 * 255, the largest possible sum of three channels, so the noise budget
+                // scales with ratio. For example, a ratio of 0.2 gives 153.
+                int rgbSumMinusVal = (int)(noiseRatio * 765);
+                int rgbNoise;
+                int jump;
+                int rgbAvg;
+                byte[] rgb = new byte[3];
+                int x, y;
+
+                for (y = 0; y < img.Height; ++y)
+                {
+                    for (x = 0; x < img.Width; ++x)
+                    {
+                        // The row address uses Stride, not Width*3, because rows may be padded. In
+                        // 24bpp data the bytes of a pixel are stored as B, G, R, so rgb[0] is
+                        // blue.
+                        Marshal.Copy(
+                            new IntPtr(imgData.Scan0.ToInt32() + imgData.Stride * y + x * 3),
+                            rgb,
+                            0,
+                            3);
+
+                        /////////////////////////////////////////////////////////////
+                        rgbSum = 0;
+                        // The +1 keeps the modulo divisor at least 1 when noiseRatio is 0. The
+                        // first share falls in 0..rgbSumMinusVal.
+                        rgbSum += rgbNoise = (randObj.Next() % (rgbSumMinusVal + 1));
+                        // After this line, rgbNoise holds the rest of the budget that was not used
+                        // by the first share.
+                        rgbNoise = rgbSumMinusVal - rgbNoise; // rgbSumMinusVal - rgbNoise는 분배되고 남은 잉여치.
+                        jump = 0; // 잉여치를 어디로 이동시킬것인지 결정.
+
+                        // If adding the remainder would push a channel past 255, that channel is
+                        // set to 255. The other two are set to half of its headroom plus the
+                        // remainder. For example, with rgb[0]=240 and rgbNoise=30, 240>225, so the
+                        // others become (15+30)/2=22.
+                        if (rgbNoise > 0)
+                        {
+                            if (rgb[0] > (255 - rgbNoise))
+                            {
+                                jump = 1;
+
+                                rgbSum += rgbAvg = ((255 - rgb[0] + rgbNoise) / 2);
+
+                                rgb[0] = 255;
+                                rgb[1] = (byte)rgbAvg;
+                                rgb[2] = (byte)rgbAvg;
+                            }
+                            else if (rgb[1] > (255 - rgbNoise))
+                            {
+                                jump = 1;
+
+                                rgbSum += rgbAvg = ((255 - rgb[1] + rgbNoise) / 2);
+
+                                rgb[0] = (byte)rgbAvg;
+                                rgb[1] = 255;
+                                rgb[2] = (byte)rgbAvg;
+                            }
+                            else if (rgb[2] > (255 - rgbNoise))
+                            {
+                                jump = 1;
+
+                                rgbSum += rgbAvg = ((255 - rgb[2] + rgbNoise) / 2);
+
+                                rgb[0] = (byte)rgbAvg;
+                                rgb[1] = (byte)rgbAvg;
+                                rgb[2] = 255;
+                            }
+                        }
+
+                        // The darkening step runs only when no channel was saturated above, so a
+                        // pixel is never both brightened and darkened.
+                        if (0 == jump)
+                        {
+                            // If a channel is below the remainder, it goes to 0. The other two
+                            // drop by half the shortfall and stop at 0 instead of wrapping.
+                            if (rgb[0] < rgbNoise)
+                            {
+                                rgbSum -= (rgbAvg = (rgbNoise - rgb[0]) / 2);
+
+                                rgb[0] = 0;
+                                rgb[1] = (byte)(rgbAvg < rgb[1] ? rgb[1] - rgbAvg : 0);
+                                rgb[2] = (byte)(rgbAvg < rgb[2] ? rgb[2] - rgbAvg : 0);
+                            }
+                            else if (rgb[1] < rgbNoise)
+                            {
+                                rgbSum -= (rgbAvg = (rgbNoise - rgb[1]) / 2);
+
+                                rgb[0] = (byte)(rgbAvg < rgb[0] ? rgb[0] - rgbAvg : 0);
+                                rgb[1] = 0;
+                                rgb[2] = (byte)(rgbAvg < rgb[2] ? rgb[2] - rgbAvg : 0);
+                            }
+                            else if (rgb[2] < rgbNoise)
+                            {
+                                rgbSum -= (rgbAvg = (rgbNoise - rgb[2]) / 2);
+
+                                rgb[0] = (byte)(rgbAvg < rgb[0] ? rgb[0] - rgbAvg : 0);
+                                rgb[1] = (byte)(rgbAvg < rgb[1] ? rgb[1] - rgbAvg : 0);
+                                rgb[2] = 0;
+                            }
+                        }
+
+                        /////////////////////////////////////////////////////////////
+                        Marshal.Copy(rgb, 0,
+                            new IntPtr(imgData.Scan0.ToInt32() + imgData.Stride * y + x * 3), 3);
+                    }
+                }
+
+                // The bitmap must be unlocked before it is returned. Otherwise later GDI+ calls on
+                // it fail.
+                img.UnlockBits(imgData);
+
+                // The input bitmap is changed in place and the same instance is returned.
+                return img;
+            }
+
+
+
+            /// <summary>
+            /// 이미지에 Polychromatic 노이즈를 추가한다.
+            /// </summary>
+            /// <param name="img">Processing 하고자 하는 이미지.</param>
+            /// <param name="noiseRatio">노이즈 레벨(0~1).</param>
+            /// <returns>노이즈가 추가된 이미지.</returns>
+            public static Bitmap AddPolychromaticNoise(Bitmap img, float noiseRatio)
+            {
+                Random randObj = new Random(Environment.TickCount);
+
+                // In 32bpp ARGB the bytes of a pixel are B, G, R, A. Only the first three are
+                // remixed, and the alpha byte is written back unchanged.
+                BitmapData imgData = img.LockBits(
+                    new Rectangle(0, 0, img.Width, img.Height),
+                    ImageLockMode.ReadWrite,
+                    PixelFormat.Format32bppArgb);
+
+
+                byte rndR, rndG, rndB;
+                byte[] clr = new byte[4];
+
+                int lowBound = 0;
+                int highBound = (int)(noiseRatio * 1024);
+
+
+                int x, y;
+
+                for (y = 0; y < img.Height; ++y)
+                {
+                    for (x = 0; x < img.Width; ++x)
+                    {
+                        Marshal.Copy(
+                            new IntPtr(imgData.Scan0.ToInt32() + imgData.Stride * y + x * 4),
+                            clr,
+                            0,
+                            4);
+                        // Next excludes highBound, so each draw falls in lowBound..highBound-1.
+                        rndR = (byte)randObj.Next(lowBound, highBound);
+                        rndG = (byte)randObj.Next(lowBound, highBound);
+                        rndB = (byte)randObj.Next(lowBound, highBound);
+
+                        int tmp;
+
+                        // Color Mixing
+                        tmp = (rndG + rndB - clr[0]);
+                        clr[0] = (byte)(tmp > 255 ? 255 : tmp < 0 ? 0 : tmp);
+
+                        tmp = (rndR + rndB - clr[1]);
+                        clr[1] = (byte)(tmp > 255 ? 255 : tmp < 0 ? 0 : tmp);
+
+                        tmp = (rndR + rndG - clr[2]);
+                        clr[2] = (byte)(tmp > 255 ? 255 : tmp < 0 ? 0 : tmp);
+
+                        Marshal.Copy(clr, 0,
+                            new IntPtr(imgData.Scan0.ToInt32() + imgData.Stride * y + x * 4), 4);
+                    }
+                }
+
+                img.UnlockBits(imgData);
+                imgData = null;
+
+                return img;
+            }
+
+
+            /// <summary>
+            /// 고르지 못한 Monochromatic 노이즈를 추가한다.
+            /// </summary>
+            /// <param name="img">이미지.</param>
+            /// <param name="noiseRatio">Noise레벨(0~1).</param>
+            /// <returns>노이즈 만들어진 이미지.</returns>
+            public static Bitmap AddUnevenNoise(Bitmap img, float noiseRatio)
+            {
+                Random randObj = new Random(Environment.TickCount);
+
+                BitmapData imgData = img.LockBits(
+                    new Rectangle(0, 0, img.Width, img.Height),
+                    ImageLockMode.ReadWrite,
+                    PixelFormat.Format32bppArgb);
+
+                // The whole displacement map is filled before any pixel is changed, so every
+                // pixel's offset is fixed ahead of the second pass.
+                Offset[,] dspPt = new Offset[img.Height, img.Width];
+                int helper; // 특정 좌표의 화소 처리 여부 판단
+                int x, y;
+
+                for (y = 0; y < img.Height; ++y)
+                {
+                    for (x = 0; x < img.Width; ++x)
+                    {
+                        // The angle is in radians, from 0 up to 2π.
+                        dspPt[y, x].Angle = (Math.PI * 2) * (randObj.Next()) / int.MaxValue; // 0 ~ 359
+                        // The length lies in 0 up to noiseRatio, in steps of 1/100000.
+                        dspPt[y, x].Length = (((float)(randObj.Next() % 100000)) / 100000) * noiseRatio;
+                    }
+                }
+
+                byte red;
+                byte green;
+                byte blue;
+                byte[] clr = new byte[4];
+
+                double angRad;
+                double angCos;
+                double angSin;
+                double dspLen;
+                int dspX;
+                int dspY;
+                int dx;
+                int dy;
+
+                for (y = 0; y < img.Height; ++y)
+                {
+                    for (x = 0; x < img.Width; ++x)
+                    {
+                        // The linear pixel index mod 3 cycles 0, 1, 2 along the image. It picks
+                        // which channel byte is sampled from each of the three pixels read.
+                        helper = (img.Width * y + x) % 3;
+                        Marshal.Copy(
+                            new IntPtr(imgData.Scan0.ToInt32() + imgData.Stride * y + x * 4),
+                            clr,
+                            0,
+                            4);
+                        red = helper == 0 ? clr[0] : helper == 1 ? clr[1] : clr[2];
+
+                        angRad = dspPt[y, x].Angle;
+                        angCos = Math.Cos(angRad);
+                        angSin = Math.Sin(angRad);
+                        dspLen = dspPt[y, x].Length;
+                        // Truncating x + cos steps at most one pixel toward the angle. For
+                        // example, angle 0 gives cos 1, so dspX = x+1.
+                        dspX = (int)(x + angCos);
+                        dspY = (int)(y + angSin);
+                        // When noiseRatio is at most 1, the length is below 1, so cos*len and
+                        // sin*len truncate to 0. The second sample then comes from the same pixel
+                        // as the first neighbour.
+                        dx = (int)(angCos * dspLen);
+                        dy = (int)(angSin * dspLen);
+
+                        // This read overwrites clr. The alpha byte written back later is therefore
+                        // the one from the last pixel read, not from the current pixel.
+                        Marshal.Copy(new IntPtr(imgData.Scan0.ToInt32() + imgData.Stride * dspY + dspX * 4), clr, 0, 4);
+                        green = helper == 0 ? clr[0] : helper == 1 ? clr[1] : clr[2];
+
+                        dspX = (int)(dspX + dx);
+                        dspY = (int)(dspY + dy);
+
+                        Marshal.Copy(new IntPtr(imgData.Scan0.ToInt32() + imgData.Stride * dspY + dspX * 4), clr, 0, 4);
+                        blue = helper == 0 ? clr[0] : helper == 1 ? clr[1] : clr[2];
+
+                        // Cases 0 and 1 store the samples in the same order. Only case 2 puts the
+                        // first sample in the last channel and the third in the first.
+                        if (helper == 0)
+                        {
+                            clr[0] = red;
+                            clr[1] = green;
+                            clr[2] = blue;
+                        }
+                        else if (helper == 1)
+                        {
+                            clr[0] = red;
+                            clr[1] = green;
+                            clr[2] = blue;
+                        }
+                        else
+                        {
+                            clr[0] = blue;
+                            clr[1] = green;
+                            clr[2] = red;
+                        }
+
+                        Marshal.Copy(clr, 0,
+                            new IntPtr(imgData.Scan0.ToInt32() + imgData.Stride * y + x * 4), 4);
+                    }
+                }
+
+                // The bitmap is changed in place and must be unlocked before it is returned.
+                img.UnlockBits(imgData);
+
+                return img;
+            }
+        }// AddNoise
+
+
+        /// <summary>
+        /// Luma and the chroma values are kept as bytes in the studio-swing ranges produced by
+        /// FromColor.
+        /// </summary>
+        public class YCbCrColor // YUV
+        {
+            public byte Luma;
+            public byte ChromaBlue;
+            public byte ChromaRed;
+
+            public YCbCrColor(byte Y, byte U, byte V)
+            {
+                Luma = Y;
+                ChromaBlue = U;
+                ChromaRed = V;
+            }
+
+            // rgb를 yuv로 변환.
+            public static YCbCrColor /*YUV*/ FromColor(Color color)
+            {
+                // These are the BT.601 integer approximations, scaled by 256. +128 rounds before
+                // the shift, and the offsets move Y to 16..235 and chroma to centre on 128. For
+                // example, white gives (220*255+128)>>8 = 219, plus 16 = 235.
+                byte Y = (byte)((((66 * color.R + 129 * color.G + 25 * color.B + 128) >> 8) + 16));
+                byte U = (byte)(((-38 * color.R - 74 * color.G + 112 * color.B + 128) >> 8) + 128);
+                byte V = (byte)(((112 * color.R - 94 * color.G - 18 * color.B + 128) >> 8) + 128);
+
+                return new YCbCrColor(Y, U, V);
+            }
+
+            // 알파값은 자체미정의
+            public Color /*YUV*/ GetRgb()
+            {
+                // The inverse matrix can go past 0..255 for byte combinations that no RGB colour
+                // produces, so each channel is clamped. For example, Luma 16 with chroma 128 gives
+                // r = 128>>8 = 0.
+                int r = (298 * (Luma - 16) + 409 * (ChromaRed - 128) + 128) >> 8;
+                if (r < 0) { r = 0; }
+                else if (r > 255) { r = 255; }
+
+                int g = (298 * (Luma - 16) - 208 * (ChromaRed - 128) - 100 * (ChromaBlue - 128) + 128) >> 8;
+                if (g < 0) { g = 0; }
+                else if (g > 255) { g = 255; }
+
+                int b = (298 * (Luma - 16) + 516 * (ChromaBlue - 128) + 128) >> 8;
+                if (b < 0) { b = 0; }
+                else if (b > 255) { b = 255; }
+
+                // FromArgb with three arguments sets alpha to 255.
+                return Color.FromArgb(r, g, b);
+            }
+        }// YUV
+
+
+        public class ColorRegion
+        {
+            public int Left;
+            public int Top;
+            public int Right;
+            public int Bottom;
+            public int Threshold;
+            public int MinRed;
+            public int MinGreen;
+            public int MinBlue;
+            public int MaxRed;
+            public int MaxGreen;
+            public int MaxBlue;
+
+            public void Update(int value)
+            {
+            }
+        }
+
+
+        public class BitmapTransforms
+        {
+            public static bool IsValid(Bitmap image)
+            {
+                return true;
+            }
+
+            public static Bitmap Transform(Bitmap image, int first, int second, bool flag)
+            {
+                return null;
+            }
+
+            public static bool IsGrayscale(Bitmap image)
+            {
+                return true;
+            }
+
+            public static bool IsWithinLimit(Bitmap image, int limit)
+            {
+                return true;
+            }
+
+            public static bool CheckSignedValue(Bitmap image, sbyte value)
+            {
+                return true;
+            }
+
+            public static bool IsInColorRange(Bitmap image, double first, double second, double third)
+            {
+                return true;
+            }
+
+            public static bool ContainsRegion(Bitmap image, int first, int second, int third)
+            {
+                return true;
+            }
+
+            public static bool MatchesRegion(Bitmap image, ColorRegion region)
+            {
+                return true;
+            }
+
+            public static bool IsBelowLimit(Bitmap image, int limit)
+            {
+                return true;
+            }
+
+            public static bool IsAboveLimit(Bitmap image, int limit)
+            {
+                return true;
+            }
+
+            public static bool IsInsideBounds(Bitmap image, int value)
+            {
+                return true;
+            }
+
+            public static bool IsOutsideBounds(Bitmap image, int value)
+            {
+                return true;
+            }
+
+            public static bool HasAlpha(Bitmap image)
+            {
+                return true;
+            }
+
+            public static bool IsIndexed(Bitmap image)
+            {
+                return true;
+            }
+        }
+
+
+        /// <summary>
+        /// Angle is in radians and Length is in pixels. The noise map reads them as displacements.
+        /// </summary>
+        public struct Offset
+        {
+            public double Angle;
+            public double Length;
+        }
+
+
+        /// <summary>
+        /// The values are stored exactly as given, with no range checks. FromColor fills them from
+        /// GDI+ values.
+        /// </summary>
+        public class HslColor // HSL
+        {
+            private float hue;
+            private float saturation;
+            private float luminance;
+
+            //Alpha not supported
+
+            private HslColor()
+            {
+            }
+
+            /// <summary>
+            /// The setters also skip range checks, so a caller can store values outside the ranges
+            /// noted below.
+            /// </summary>
+            public HslColor(float hue, float saturation, float luminance)
+            {
+                this.hue = hue;
+                this.saturation = saturation;
+                this.luminance = luminance;
+            }
+
+            // Hue is 0.0 ~ 360.0
+            // corresponds to Color.GetHue()
+            public float GetHue()
+            {
+                return this.hue;
+            }
+
+            public void SetHue(float value)
+            {
+                this.hue = value;
+            }
+
+            // Saturation is 0.0 ~ 1.0
+            // corresponds to Color.GetSaturation()
+            public float GetSaturation()
+            {
+                return this.saturation;
+            }
+
+            public void SetSaturation(float value)
+            {
+                this.saturation = value;
+            }
+
+            // Luminance is 0.0 ~ 1.0
+            // corresponds to Color.GetBrightness()
+            public float GetLuminance()
+            {
+                return this.luminance;
+            }
+
+            public void SetLuminance(float value)
+            {
+                this.luminance = value;
+            }
+
+            private static byte ComputeChannel(float first, float second, float third)
+            {
+                return 0;
+            }
+
+            // rgbByte 2 hslFloat
+            public static /*HSL*/ HslColor FromRgb(byte red, byte green, byte blue)
+            {
+                // The colour gets alpha 255 on the way, and the alpha is then dropped.
+                return FromColor(Color.FromArgb(red, green, blue));
+            }
+
+            //rgbFloat 2 hslFloat
+            public static /*HSL*/ HslColor FromColor(Color color)
+            {
+                // GetBrightness in System.Drawing returns (max+min)/2, the HSL lightness, so the
+                // three values form a consistent HSL triple.
+                return new HslColor(color.GetHue(), color.GetSaturation(), color.GetBrightness());
+            }
+        }// HSL
+    }
+}

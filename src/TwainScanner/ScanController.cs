@@ -1,0 +1,214 @@
+using System;
+using System.Drawing.Imaging;
+using System.Runtime.InteropServices;
+using System.Windows.Forms;
+using App.Access;
+using App.Levels;
+using App.Results;
+using App.Status;
+using Codes;
+using InteropLayouts;
+using TwainNative;
+
+namespace TwainScanner
+{
+    public class ScanController
+    {
+        /// <summary>
+        /// Every DllImport into twain_32.dll binds the same ordinal entry #1. The overloads differ
+        /// only in how their last argument is marshaled, so choose the overload that matches the
+        /// data the call expects.
+        /// </summary>
+        [DllImport("twain_32.dll", EntryPoint = "#1")]
+        private static extern StatusCode DsmEntryParent([In] [Out] TwainIdentity p0, [In] IntPtr p1, AccessFlags p2, ResultCode p3, CodeKind p4, ref IntPtr p5);
+
+        [DllImport("twain_32.dll", EntryPoint = "#1")]
+        private static extern StatusCode DsmEntryIdentity([In] [Out] TwainIdentity p0, [In] IntPtr p1, AccessFlags p2, ResultCode p3, CodeKind p4, [In] [Out] TwainIdentity p5);
+
+        [DllImport("twain_32.dll", EntryPoint = "#1")]
+        private static extern StatusCode DsmEntryEvent([In] [Out] TwainIdentity p0, [In] IntPtr p1, AccessFlags p2, ResultCode p3, CodeKind p4, [In] [Out] TwainEvent p5);
+
+        /// <summary>
+        /// The Ds overloads take an identity as the second argument, where the Dsm overloads take a
+        /// raw pointer.
+        /// </summary>
+        [DllImport("twain_32.dll", EntryPoint = "#1")]
+        private static extern StatusCode DsEntryHeader([In] [Out] TwainIdentity p0, [In] [Out] TwainIdentity p1, AccessFlags p2, ResultCode p3, CodeKind p4, NativeLayout.NativeHeader p5);
+
+        [DllImport("twain_32.dll", EntryPoint = "#1")]
+        private static extern StatusCode DsEntryMessage([In] [Out] TwainIdentity p0, [In] [Out] TwainIdentity p1, AccessFlags p2, ResultCode p3, CodeKind p4, ref WinMessage p5);
+
+        [DllImport("twain_32.dll", EntryPoint = "#1")]
+        private static extern StatusCode DsEntryEvent([In] [Out] TwainIdentity p0, [In] TwainIdentity p1, AccessFlags p2, ResultCode p3, CodeKind p4, [In] [Out] TwainEvent p5);
+
+        [DllImport("twain_32.dll", EntryPoint = "#1")]
+        private static extern StatusCode DsEntryImageInfo([In] [Out] TwainIdentity p0, [In] TwainIdentity p1, AccessFlags p2, ResultCode p3, CodeKind p4, [In] [Out] TwainImageInfo p5);
+
+        [DllImport("twain_32.dll", EntryPoint = "#1")]
+        private static extern StatusCode DsEntryNativeHeader([In] [Out] TwainIdentity p0, [In] TwainIdentity p1, AccessFlags p2, ResultCode p3, CodeKind p4, [In] [Out] Interop.NativeHeader p5);
+
+        [DllImport("twain_32.dll", EntryPoint = "#1")]
+        private static extern StatusCode DsEntryHandle([In] [Out] TwainIdentity p0, [In] TwainIdentity p1, AccessFlags p2, ResultCode p3, CodeKind p4, ref IntPtr p5);
+
+        [DllImport("twain_32.dll", EntryPoint = "#1")]
+        private static extern StatusCode DsEntryPacked([In] [Out] TwainIdentity p0, [In] TwainIdentity p1, AccessFlags p2, ResultCode p3, CodeKind p4, [In] [Out] PackedHeader p5);
+
+        [DllImport("kernel32.dll", EntryPoint = "GlobalAlloc", ExactSpelling = true)]
+        internal static extern IntPtr GlobalAlloc(int p0, int p1);
+
+        [DllImport("kernel32.dll", EntryPoint = "GlobalLock", ExactSpelling = true)]
+        internal static extern IntPtr GlobalLock(IntPtr p0);
+
+        [DllImport("kernel32.dll", EntryPoint = "GlobalUnlock", ExactSpelling = true)]
+        internal static extern bool GlobalUnlock(IntPtr p0);
+
+        [DllImport("kernel32.dll", EntryPoint = "GlobalFree", ExactSpelling = true)]
+        internal static extern IntPtr GlobalFree(IntPtr p0);
+
+        [DllImport("user32.dll", EntryPoint = "GetMessagePos", ExactSpelling = true)]
+        private static extern int GetMessagePos();
+
+        [DllImport("user32.dll", EntryPoint = "GetMessageTime", ExactSpelling = true)]
+        private static extern int GetMessageTime();
+
+        [DllImport("gdi32.dll", EntryPoint = "GetDeviceCaps", ExactSpelling = true)]
+        private static extern int GetDeviceCaps(IntPtr p0, int p1);
+
+        [DllImport("gdi32.dll", EntryPoint = "CreateDC", CharSet = CharSet.Auto)]
+        private static extern IntPtr CreateDC(string p0, string p1, string p2, IntPtr p3);
+
+        [DllImport("gdi32.dll", EntryPoint = "DeleteDC", ExactSpelling = true)]
+        private static extern bool DeleteDC(IntPtr p0);
+
+        public bool IsEnabled() => true;
+
+        public void SetEnabled(bool a) { }
+
+        public void SetWindowHandle(IntPtr a) { }
+
+        public void ClearState() { }
+
+        public void Release() { }
+
+        public System.Collections.ArrayList GetPendingEvents() => null;
+
+        /// <summary>
+        /// Turns one window message into a scanner event level. It returns Minus1 when the driver
+        /// call returns Code5, Level1 to Level4 for message codes 257 to 260, and Level0 for
+        /// anything else.
+        /// </summary>
+        public Level HandleMessage(ref System.Windows.Forms.Message a)
+        {
+            if (IsValidHandle(((TwainIdentity)sourceIdentity).Id, IntPtr.Zero))
+            {
+                return Level.Minus1;
+            }
+
+            // The low 16 bits hold x and the high 16 bits hold y, so 0x00C80064 gives x 100 and y
+            // 200. The short casts keep negative coordinates from screens left of or above the
+            // primary screen.
+            int position = GetMessagePos();
+            scanState.WindowHandle = a.HWnd;
+            scanState.MessageId = a.Msg;
+            scanState.WParam = a.WParam;
+            scanState.LParam = a.LParam;
+            scanState.Time = GetMessageTime();
+            scanState.PointX = (short)position;
+            if (!CheckPreconditions() || !CanProceed())
+            {
+                scanState.PointY = (short)(position >> 16);
+                SendMessageTo((object)scanState, eventMessage.bZTPcGo3P, false);
+            }
+
+            // Cleared before the driver call so the code checked below comes only from this
+            // message, not from an earlier one.
+            eventMessage.HYE1YcpoR = 0;
+            // Passes the application identity first and the source identity second, with
+            // eventMessage by reference so the driver can write its result code into it.
+            StatusCode result = DsEntryMessage((TwainIdentity)appIdentity, (TwainIdentity)sourceIdentity, AccessFlags.Flag1, ResultCode.Code2, CodeKind.Eta, ref eventMessage);
+            if (result == StatusCode.Code5)
+            {
+                return Level.Minus1;
+            }
+            if (eventMessage.HYE1YcpoR == 257)
+            {
+                return Level.Level1;
+            }
+            if (eventMessage.HYE1YcpoR == 258)
+            {
+                return Level.Level2;
+            }
+            if (eventMessage.HYE1YcpoR == 259)
+            {
+                return Level.Level3;
+            }
+            if (eventMessage.HYE1YcpoR == 260)
+            {
+                return Level.Level4;
+            }
+            return Level.Level0;
+        }
+
+        public void UpdateMessageData() { }
+
+        public void ApplyEventCode() { }
+
+        public static int DefaultCode() => 0;
+
+        internal static bool CanProceed() => true;
+
+        internal static bool CheckPreconditions() => true;
+
+        internal static void ReleaseHandle(IntPtr a) { }
+
+        internal static void DisposeObject(object a) { }
+
+        internal static bool IsValidHandle(IntPtr a, IntPtr f) => true;
+
+        internal static short ToShortFlag(bool a) => 0;
+
+        internal static int CompareObjects(object a, object f) => 0;
+
+        internal static void SendMessageTo(object a, IntPtr f, bool ab) { }
+
+        internal static bool IsSameHandle(IntPtr a, IntPtr f) => true;
+
+        private const short PrimaryCode = 1;
+
+        private const short SecondaryCode = 13;
+
+        private bool enabled;
+
+        private IntPtr windowHandle;
+
+        private object appIdentity;
+
+        private object sourceIdentity;
+
+        private WinMessage eventMessage;
+
+        private ScanState scanState;
+
+        /// <summary>
+        /// The field order and Pack = 4 follow the Win32 MSG layout: window, message, wParam,
+        /// lParam, time, then the point. Reordering the fields changes what the receiver reads.
+        /// </summary>
+        [StructLayout(LayoutKind.Sequential, Pack = 4)]
+        internal struct ScanState
+        {
+            public IntPtr WindowHandle;
+
+            public int MessageId;
+
+            public IntPtr WParam;
+
+            public IntPtr LParam;
+
+            public int Time;
+
+            public int PointX;
+
+            public int PointY;
+        }
+    }
+}

@@ -1,5 +1,6 @@
 using System;
 using System.Drawing.Imaging;
+using System.IO;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
@@ -25,9 +26,23 @@ namespace GdiPlusInterop
         [DllImport("gdiplus.dll", EntryPoint = "GdipDisposeImage", ExactSpelling = true)]
         internal static extern int GdipDisposeImage(IntPtr image);
 
+        /// <summary>
+        /// Saves a DIB, given as its BITMAPINFO f and its pixel bits ab, to the file a with the
+        /// encoder that lists the file's extension. False when none does or GDI+ fails.
+        /// </summary>
         public static bool SaveDibToFile(string a, IntPtr f, IntPtr ab)
         {
-            return true;
+            string extension = "*" + Path.GetExtension(a);
+            ImageCodecInfo encoder = Array.Find(encoders, e => Array.Exists(e.FilenameExtension.Split(';'), x => string.Equals(x, extension, StringComparison.OrdinalIgnoreCase)));
+            IntPtr bitmap = IntPtr.Zero;
+            if (encoder == null || GdipCreateBitmapFromGdiDib(f, ab, ref bitmap) != 0)
+            {
+                return false;
+            }
+            Guid clsid = encoder.Clsid;
+            int status = GdipSaveImageToFile(bitmap, a, ref clsid, IntPtr.Zero);
+            GdipDisposeImage(bitmap);
+            return status == 0;
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
 using System.Runtime.InteropServices;
 
@@ -7,70 +8,181 @@ namespace ImageColorProcessing
 {
     internal class ImageUtilities // ImageProcess
     {
+        /// <summary>
+        /// A copy of image with Width*Height*amount/255/(size*size) dots of color, each size x size
+        /// (0 counts as 1), at random places.
+        /// </summary>
         public static System.Drawing.Bitmap ProcessImage(System.Drawing.Image image, byte amount, byte size, System.Drawing.Color color)
         {
-            return null;
+            Bitmap result = new Bitmap(image);
+            int side = Math.Max((int)size, 1);
+            int dots = image.Width * image.Height * amount / 255 / (side * side);
+            Random randObj = new Random(Environment.TickCount);
+            using (Graphics graphics = Graphics.FromImage(result))
+            using (SolidBrush brush = new SolidBrush(color))
+            {
+                for (int i = 0; i < dots; ++i)
+                {
+                    graphics.FillRectangle(brush, randObj.Next(image.Width), randObj.Next(image.Height), side, side);
+                }
+            }
+            return result;
         }
 
+        private static bool EveryPixel(Bitmap image, Func<int, int, Color, bool> test)
+        {
+            for (int y = 0; y < image.Height; ++y)
+            {
+                for (int x = 0; x < image.Width; ++x)
+                {
+                    if (!test(x, y, image.GetPixel(x, y)))
+                    {
+                        return false;
+                    }
+                }
+            }
+            return true;
+        }
+
+        private static double Brightness(Color color) => (color.R + color.G + color.B) / 3.0;
+
+        /// <summary>
+        /// Checks on a bitmap; none of them changes it. Maps are indexed [y, x] like the noise map.
+        /// </summary>
         public class BitmapPredicates
         {
             public static bool CheckPointMap(Bitmap image, Point[,] points)
             {
-                return true;
+                return MapInside(image, points, (x, y, point) => point);
             }
 
 
             public static bool VerifyPointMap(Bitmap image, Point[,] points)
             {
-                return true;
+                return MapInside(image, points, (x, y, point) => new Point(x + point.X, y + point.Y));
             }
 
 
+            /// <summary>
+            /// Each offset is read as AddUnevenNoise reads it, from its own pixel.
+            /// </summary>
             public static bool ContainsOffsets(Bitmap image, Offset[,] offsets)
             {
-                return true;
+                return MapInside(image, offsets, (x, y, offset) => new Point(
+                    (int)(x + Math.Cos(offset.Angle) * offset.Length),
+                    (int)(y + Math.Sin(offset.Angle) * offset.Length)));
             }
 
 
+            /// <summary>
+            /// The mean brightness, (R+G+B)/3 over all pixels, is above level.
+            /// </summary>
             public static bool IsAboveLevel(Bitmap image, short level)
             {
-                return true;
+                double sum = 0;
+                EveryPixel(image, (x, y, color) =>
+                {
+                    sum += Brightness(color);
+                    return true;
+                });
+                return sum / (image.Width * image.Height) > level;
             }
 
 
+            /// <summary>
+            /// Width/Height is within 0.01 of ratio; with flag, Height/Width may be instead.
+            /// </summary>
             public static bool CheckRatio(Bitmap image, double ratio, bool flag)
             {
-                return true;
+                return Math.Abs((double)image.Width / image.Height - ratio) <= 0.01
+                    || (flag && Math.Abs((double)image.Height / image.Width - ratio) <= 0.01);
             }
 
 
+            /// <summary>
+            /// The image equals its mirror: left-right with flag, top-bottom without.
+            /// </summary>
             public static bool IsFlipped(Bitmap image, bool flag)
             {
-                return true;
+                return EveryPixel(image, (x, y, color) => color == (flag
+                    ? image.GetPixel(image.Width - 1 - x, y)
+                    : image.GetPixel(x, image.Height - 1 - y)));
             }
 
 
+            /// <summary>
+            /// Every channel of every pixel is at most value with flag, at least value without.
+            /// </summary>
             public static bool IsInRange(Bitmap image, byte value, bool flag)
             {
-                return true;
+                return EveryPixel(image, (x, y, color) => flag
+                    ? Math.Max(color.R, Math.Max(color.G, color.B)) <= value
+                    : Math.Min(color.R, Math.Min(color.G, color.B)) >= value);
             }
 
 
             public static bool IsScaled(Bitmap image, double scale)
             {
-                return true;
+                return Math.Abs(image.HorizontalResolution - scale) <= 0.5 && Math.Abs(image.VerticalResolution - scale) <= 0.5;
             }
 
 
+            /// <summary>
+            /// Every pixel within size of an edge has the top-left pixel's colour, which with flag
+            /// must be white.
+            /// </summary>
             public static bool HasBorder(Bitmap image, short size, bool flag)
             {
-                return true;
+                Color corner = image.GetPixel(0, 0);
+                return FitsEdges(image, size)
+                    && (!flag || corner.ToArgb() == Color.White.ToArgb())
+                    && EveryPixel(image, (x, y, color) => color == corner
+                        || (x >= size && y >= size && x < image.Width - size && y < image.Height - size));
             }
 
 
+            /// <summary>
+            /// The strips size wide along the right and bottom edges (with flag; left and top
+            /// without) are darker on average than the rest.
+            /// </summary>
             public static bool HasShadow(Bitmap image, short size, bool flag)
             {
-                return true;
+                if (!FitsEdges(image, size))
+                {
+                    return false;
+                }
+                double shadow = 0, rest = 0;
+                int shadowCount = 0;
+                EveryPixel(image, (x, y, color) =>
+                {
+                    bool inShadow = flag ? x >= image.Width - size || y >= image.Height - size : x < size || y < size;
+                    if (inShadow)
+                    {
+                        shadow += Brightness(color);
+                        ++shadowCount;
+                    }
+                    else
+                    {
+                        rest += Brightness(color);
+                    }
+                    return true;
+                });
+                return shadow / shadowCount < rest / (image.Width * image.Height - shadowCount);
+            }
+
+            private static bool FitsEdges(Bitmap image, short size)
+            {
+                return size >= 1 && 2 * size < image.Width && 2 * size < image.Height;
+            }
+
+            private static bool MapInside<T>(Bitmap image, T[,] map, Func<int, int, T, Point> target)
+            {
+                return map.GetLength(0) == image.Height && map.GetLength(1) == image.Width
+                    && EveryPixel(image, (x, y, color) =>
+                    {
+                        Point point = target(x, y, map[y, x]);
+                        return point.X >= 0 && point.Y >= 0 && point.X < image.Width && point.Y < image.Height;
+                    });
             }
         }
 
@@ -117,7 +229,7 @@ namespace ImageColorProcessing
                         // 24bpp data the bytes of a pixel are stored as B, G, R, so rgb[0] is
                         // blue.
                         Marshal.Copy(
-                            new IntPtr(imgData.Scan0.ToInt32() + imgData.Stride * y + x * 3),
+                            new IntPtr(imgData.Scan0.ToInt64() + imgData.Stride * y + x * 3),
                             rgb,
                             0,
                             3);
@@ -204,7 +316,7 @@ namespace ImageColorProcessing
 
                         /////////////////////////////////////////////////////////////
                         Marshal.Copy(rgb, 0,
-                            new IntPtr(imgData.Scan0.ToInt32() + imgData.Stride * y + x * 3), 3);
+                            new IntPtr(imgData.Scan0.ToInt64() + imgData.Stride * y + x * 3), 3);
                     }
                 }
 
@@ -250,7 +362,7 @@ namespace ImageColorProcessing
                     for (x = 0; x < img.Width; ++x)
                     {
                         Marshal.Copy(
-                            new IntPtr(imgData.Scan0.ToInt32() + imgData.Stride * y + x * 4),
+                            new IntPtr(imgData.Scan0.ToInt64() + imgData.Stride * y + x * 4),
                             clr,
                             0,
                             4);
@@ -272,7 +384,7 @@ namespace ImageColorProcessing
                         clr[2] = (byte)(tmp > 255 ? 255 : tmp < 0 ? 0 : tmp);
 
                         Marshal.Copy(clr, 0,
-                            new IntPtr(imgData.Scan0.ToInt32() + imgData.Stride * y + x * 4), 4);
+                            new IntPtr(imgData.Scan0.ToInt64() + imgData.Stride * y + x * 4), 4);
                     }
                 }
 
@@ -318,6 +430,7 @@ namespace ImageColorProcessing
                 byte red;
                 byte green;
                 byte blue;
+                byte alpha;
                 byte[] clr = new byte[4];
 
                 double angRad;
@@ -337,11 +450,12 @@ namespace ImageColorProcessing
                         // which channel byte is sampled from each of the three pixels read.
                         helper = (img.Width * y + x) % 3;
                         Marshal.Copy(
-                            new IntPtr(imgData.Scan0.ToInt32() + imgData.Stride * y + x * 4),
+                            new IntPtr(imgData.Scan0.ToInt64() + imgData.Stride * y + x * 4),
                             clr,
                             0,
                             4);
                         red = helper == 0 ? clr[0] : helper == 1 ? clr[1] : clr[2];
+                        alpha = clr[3];
 
                         angRad = dspPt[y, x].Angle;
                         angCos = Math.Cos(angRad);
@@ -357,15 +471,15 @@ namespace ImageColorProcessing
                         dx = (int)(angCos * dspLen);
                         dy = (int)(angSin * dspLen);
 
-                        // This read overwrites clr. The alpha byte written back later is therefore
-                        // the one from the last pixel read, not from the current pixel.
-                        Marshal.Copy(new IntPtr(imgData.Scan0.ToInt32() + imgData.Stride * dspY + dspX * 4), clr, 0, 4);
+                        // This read overwrites clr, so the current pixel's alpha was kept aside
+                        // above and is written back with it.
+                        Marshal.Copy(new IntPtr(imgData.Scan0.ToInt64() + imgData.Stride * dspY + dspX * 4), clr, 0, 4);
                         green = helper == 0 ? clr[0] : helper == 1 ? clr[1] : clr[2];
 
                         dspX = (int)(dspX + dx);
                         dspY = (int)(dspY + dy);
 
-                        Marshal.Copy(new IntPtr(imgData.Scan0.ToInt32() + imgData.Stride * dspY + dspX * 4), clr, 0, 4);
+                        Marshal.Copy(new IntPtr(imgData.Scan0.ToInt64() + imgData.Stride * dspY + dspX * 4), clr, 0, 4);
                         blue = helper == 0 ? clr[0] : helper == 1 ? clr[1] : clr[2];
 
                         // Cases 0 and 1 store the samples in the same order. Only case 2 puts the
@@ -388,9 +502,10 @@ namespace ImageColorProcessing
                             clr[1] = green;
                             clr[2] = red;
                         }
+                        clr[3] = alpha;
 
                         Marshal.Copy(clr, 0,
-                            new IntPtr(imgData.Scan0.ToInt32() + imgData.Stride * y + x * 4), 4);
+                            new IntPtr(imgData.Scan0.ToInt64() + imgData.Stride * y + x * 4), 4);
                     }
                 }
 
@@ -470,8 +585,13 @@ namespace ImageColorProcessing
             public int MaxGreen;
             public int MaxBlue;
 
+            /// <summary>
+            /// Sets each channel's bounds to value - Threshold and value + Threshold, within 0..255.
+            /// </summary>
             public void Update(int value)
             {
+                MinRed = MinGreen = MinBlue = Math.Max(value - Threshold, 0);
+                MaxRed = MaxGreen = MaxBlue = Math.Min(value + Threshold, 255);
             }
         }
 
@@ -480,72 +600,110 @@ namespace ImageColorProcessing
         {
             public static bool IsValid(Bitmap image)
             {
-                return true;
+                return image != null && image.Width > 0 && image.Height > 0;
             }
 
+            /// <summary>
+            /// A first x second copy of the image, bicubic with flag, nearest neighbour without;
+            /// null when either side is below 1.
+            /// </summary>
             public static Bitmap Transform(Bitmap image, int first, int second, bool flag)
             {
-                return null;
+                if (first < 1 || second < 1)
+                {
+                    return null;
+                }
+                Bitmap result = new Bitmap(first, second);
+                using (Graphics graphics = Graphics.FromImage(result))
+                {
+                    graphics.InterpolationMode = flag ? InterpolationMode.HighQualityBicubic : InterpolationMode.NearestNeighbor;
+                    graphics.PixelOffsetMode = PixelOffsetMode.Half;
+                    graphics.DrawImage(image, new Rectangle(0, 0, first, second));
+                }
+                return result;
             }
 
             public static bool IsGrayscale(Bitmap image)
             {
-                return true;
+                return EveryPixel(image, (x, y, color) => color.R == color.G && color.G == color.B);
             }
 
             public static bool IsWithinLimit(Bitmap image, int limit)
             {
-                return true;
+                return image.Width <= limit && image.Height <= limit;
             }
 
+            /// <summary>
+            /// Adding value to every channel of every pixel stays within 0..255.
+            /// </summary>
             public static bool CheckSignedValue(Bitmap image, sbyte value)
             {
-                return true;
+                return EveryPixel(image, (x, y, color) =>
+                    Math.Min(color.R, Math.Min(color.G, color.B)) + value >= 0
+                    && Math.Max(color.R, Math.Max(color.G, color.B)) + value <= 255);
             }
 
+            /// <summary>
+            /// Every pixel's red, green and blue, out of 1, are at most first, second and third.
+            /// </summary>
             public static bool IsInColorRange(Bitmap image, double first, double second, double third)
             {
-                return true;
+                return EveryPixel(image, (x, y, color) => color.R / 255.0 <= first && color.G / 255.0 <= second && color.B / 255.0 <= third);
             }
 
+            /// <summary>
+            /// The square at (first, second) with side third lies inside the image.
+            /// </summary>
             public static bool ContainsRegion(Bitmap image, int first, int second, int third)
             {
-                return true;
+                return third >= 1 && first >= 0 && second >= 0 && first + third <= image.Width && second + third <= image.Height;
             }
 
+            /// <summary>
+            /// Every pixel of the region, clipped to the image, is within the region's bounds;
+            /// false when the region covers no pixel.
+            /// </summary>
             public static bool MatchesRegion(Bitmap image, ColorRegion region)
             {
-                return true;
+                Rectangle area = Rectangle.Intersect(new Rectangle(0, 0, image.Width, image.Height),
+                    Rectangle.FromLTRB(region.Left, region.Top, region.Right, region.Bottom));
+                return area.Width > 0 && area.Height > 0 && EveryPixel(image, (x, y, color) => !area.Contains(x, y)
+                    || (color.R >= region.MinRed && color.R <= region.MaxRed
+                        && color.G >= region.MinGreen && color.G <= region.MaxGreen
+                        && color.B >= region.MinBlue && color.B <= region.MaxBlue));
             }
 
             public static bool IsBelowLimit(Bitmap image, int limit)
             {
-                return true;
+                return image.Width * image.Height < limit;
             }
 
             public static bool IsAboveLimit(Bitmap image, int limit)
             {
-                return true;
+                return image.Width * image.Height > limit;
             }
 
+            /// <summary>
+            /// value is a linear pixel index, Width*y + x, inside the image.
+            /// </summary>
             public static bool IsInsideBounds(Bitmap image, int value)
             {
-                return true;
+                return value >= 0 && value < image.Width * image.Height;
             }
 
             public static bool IsOutsideBounds(Bitmap image, int value)
             {
-                return true;
+                return !IsInsideBounds(image, value);
             }
 
             public static bool HasAlpha(Bitmap image)
             {
-                return true;
+                return Image.IsAlphaPixelFormat(image.PixelFormat);
             }
 
             public static bool IsIndexed(Bitmap image)
             {
-                return true;
+                return (image.PixelFormat & PixelFormat.Indexed) != 0;
             }
         }
 

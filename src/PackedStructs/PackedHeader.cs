@@ -12,13 +12,19 @@ namespace PackedStructs
         public Int16 Code;
         public UInt16 Index;
 
+        /// <summary>
+        /// A 16.16 fixed-point number: Code is the whole part, Index the fraction in 1/65536.
+        /// </summary>
         public float GetScale()
         {
-            return 0f;
+            return Code + Index / 65536f;
         }
 
         public void SetScale(float ab)
         {
+            int value = (int)Math.Round(ab * 65536.0);
+            Code = (short)(value >> 16);
+            Index = (ushort)(value & 0xFFFF);
         }
     }
 }

@@ -8,6 +8,7 @@ using App.Results;
 using App.Status;
 using Codes;
 using InteropLayouts;
+using PackedStructs;
 using TwainNative;
 
 namespace TwainScanner
@@ -51,7 +52,7 @@ namespace TwainScanner
         private static extern StatusCode DsEntryHandle([In] [Out] TwainIdentity p0, [In] TwainIdentity p1, AccessFlags p2, ResultCode p3, CodeKind p4, ref IntPtr p5);
 
         [DllImport("twain_32.dll", EntryPoint = "#1")]
-        private static extern StatusCode DsEntryPacked([In] [Out] TwainIdentity p0, [In] TwainIdentity p1, AccessFlags p2, ResultCode p3, CodeKind p4, [In] [Out] PackedHeader p5);
+        private static extern StatusCode DsEntryPacked([In] [Out] TwainIdentity p0, [In] TwainIdentity p1, AccessFlags p2, ResultCode p3, CodeKind p4, ref PackedHeader p5);
 
         [DllImport("kernel32.dll", EntryPoint = "GlobalAlloc", ExactSpelling = true)]
         internal static extern IntPtr GlobalAlloc(int p0, int p1);
@@ -80,17 +81,115 @@ namespace TwainScanner
         [DllImport("gdi32.dll", EntryPoint = "DeleteDC", ExactSpelling = true)]
         private static extern bool DeleteDC(IntPtr p0);
 
-        public bool IsEnabled() => true;
+        public ScanController()
+        {
+            TwainVersion version = new TwainVersion { MajorNum = 1, MinorNum = 0, Language = SecondaryCode, Country = PrimaryCode, Info = "1.0" };
+            appIdentity = new TwainIdentity { Id = IntPtr.Zero, Version = version, ProtocolMajor = 1, ProtocolMinor = 9, SupportedGroups = (int)(AccessFlags.Flag1 | AccessFlags.Flag2), Manufacturer = "TwainGui", ProductFamily = "TwainGui", ProductName = "TwainGui" };
+            sourceIdentity = new TwainIdentity();
+            eventMessage.bZTPcGo3P = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(ScanState)));
+        }
 
-        public void SetEnabled(bool a) { }
+        public bool IsEnabled() => enabled;
 
-        public void SetWindowHandle(IntPtr a) { }
+        /// <summary>
+        /// Closes any open source; with true, opens the current source and enables it with its own
+        /// user interface, and closes it again when either step fails.
+        /// </summary>
+        public void SetEnabled(bool a)
+        {
+            ClearState();
+            TwainIdentity app = (TwainIdentity)appIdentity;
+            TwainIdentity source = (TwainIdentity)sourceIdentity;
+            if (!a || DsmEntryIdentity(app, IntPtr.Zero, AccessFlags.Flag1, ResultCode.Code3, CodeKind.Epsilon, source) != StatusCode.Code0)
+            {
+                return;
+            }
+            NativeLayout.NativeHeader ui = new NativeLayout.NativeHeader { ShowUI = ToShortFlag(true), ModalUI = ToShortFlag(true), ParentHand = windowHandle };
+            enabled = DsEntryHeader(app, source, AccessFlags.Flag1, ResultCode.Code9, CodeKind.Kappa, ui) == StatusCode.Code0;
+            if (!enabled)
+            {
+                ClearState();
+            }
+        }
 
-        public void ClearState() { }
+        /// <summary>
+        /// Opens the source manager for the window and loads the default source; the manager is
+        /// closed again when there is none.
+        /// </summary>
+        public void SetWindowHandle(IntPtr a)
+        {
+            windowHandle = a;
+            TwainIdentity app = (TwainIdentity)appIdentity;
+            if (DsmEntryParent(app, IntPtr.Zero, AccessFlags.Flag1, ResultCode.Code4, CodeKind.Gamma, ref windowHandle) == StatusCode.Code0
+                && DsmEntryIdentity(app, IntPtr.Zero, AccessFlags.Flag1, ResultCode.Code3, CodeKind.Beta, (TwainIdentity)sourceIdentity) != StatusCode.Code0)
+            {
+                DsmEntryParent(app, IntPtr.Zero, AccessFlags.Flag1, ResultCode.Code4, CodeKind.Delta, ref windowHandle);
+                app.Id = IntPtr.Zero;
+            }
+        }
 
-        public void Release() { }
+        /// <summary>
+        /// Disables and closes an open source. Its Id goes back to zero, so HandleMessage answers
+        /// Minus1 again.
+        /// </summary>
+        public void ClearState()
+        {
+            TwainIdentity app = (TwainIdentity)appIdentity;
+            TwainIdentity source = (TwainIdentity)sourceIdentity;
+            if (!IsValidHandle(source.Id, IntPtr.Zero))
+            {
+                if (enabled)
+                {
+                    DsEntryHeader(app, source, AccessFlags.Flag1, ResultCode.Code9, CodeKind.Iota, new NativeLayout.NativeHeader());
+                }
+                DsmEntryIdentity(app, IntPtr.Zero, AccessFlags.Flag1, ResultCode.Code3, CodeKind.Zeta, source);
+                source.Id = IntPtr.Zero;
+            }
+            enabled = false;
+        }
 
-        public System.Collections.ArrayList GetPendingEvents() => null;
+        public void Release()
+        {
+            ClearState();
+            TwainIdentity app = (TwainIdentity)appIdentity;
+            DsmEntryParent(app, IntPtr.Zero, AccessFlags.Flag1, ResultCode.Code4, CodeKind.Delta, ref windowHandle);
+            app.Id = IntPtr.Zero;
+            ReleaseHandle(eventMessage.bZTPcGo3P);
+            eventMessage.bZTPcGo3P = IntPtr.Zero;
+        }
+
+        /// <summary>
+        /// Takes every pending page as a DIB handle. On a failure the source is closed and the
+        /// pages taken so far are returned.
+        /// </summary>
+        public System.Collections.ArrayList GetPendingEvents()
+        {
+            System.Collections.ArrayList pages = new System.Collections.ArrayList();
+            TwainIdentity app = (TwainIdentity)appIdentity;
+            TwainIdentity source = (TwainIdentity)sourceIdentity;
+            PackedHeader pending = new PackedHeader();
+            while (!IsValidHandle(source.Id, IntPtr.Zero))
+            {
+                IntPtr dib = IntPtr.Zero;
+                if (DsEntryImageInfo(app, source, AccessFlags.Flag2, ResultCode.Code257, CodeKind.Alpha, new TwainImageInfo()) != StatusCode.Code0
+                    || DsEntryHandle(app, source, AccessFlags.Flag2, ResultCode.Code260, CodeKind.Alpha, ref dib) != StatusCode.Code6)
+                {
+                    ClearState();
+                    break;
+                }
+                pages.Add(dib);
+                if (DsEntryPacked(app, source, AccessFlags.Flag1, ResultCode.Code5, CodeKind.Lambda, ref pending) != StatusCode.Code0)
+                {
+                    ClearState();
+                    break;
+                }
+                if (pending.Code == 0)
+                {
+                    break;
+                }
+            }
+            return pages;
+        }
 
         /// <summary>
         /// Turns one window message into a scanner event level. It returns Minus1 when the driver
@@ -114,7 +213,7 @@ namespace TwainScanner
             scanState.LParam = a.LParam;
             scanState.Time = GetMessageTime();
             scanState.PointX = (short)position;
-            if (!CheckPreconditions() || !CanProceed())
+            if (CheckPreconditions() && CanProceed())
             {
                 scanState.PointY = (short)(position >> 16);
                 SendMessageTo((object)scanState, eventMessage.bZTPcGo3P, false);
@@ -149,29 +248,59 @@ namespace TwainScanner
             return Level.Level0;
         }
 
-        public void UpdateMessageData() { }
+        /// <summary>
+        /// Lets the user pick the source, opening the source manager first when it is closed.
+        /// </summary>
+        public void UpdateMessageData()
+        {
+            TwainIdentity app = (TwainIdentity)appIdentity;
+            if (IsValidHandle(app.Id, IntPtr.Zero))
+            {
+                DsmEntryParent(app, IntPtr.Zero, AccessFlags.Flag1, ResultCode.Code4, CodeKind.Gamma, ref windowHandle);
+            }
+            DsmEntryIdentity(app, IntPtr.Zero, AccessFlags.Flag1, ResultCode.Code3, CodeKind.Theta, (TwainIdentity)sourceIdentity);
+        }
 
-        public void ApplyEventCode() { }
+        /// <summary>
+        /// Closes the source when the last HandleMessage left a close request (258) or close ok
+        /// (259).
+        /// </summary>
+        public void ApplyEventCode()
+        {
+            if (eventMessage.HYE1YcpoR == 258 || eventMessage.HYE1YcpoR == 259)
+            {
+                ClearState();
+            }
+        }
 
-        public static int DefaultCode() => 0;
+        /// <summary>
+        /// The screen's colour depth: bits per pixel (12) times planes (14).
+        /// </summary>
+        public static int DefaultCode()
+        {
+            IntPtr dc = CreateDC("DISPLAY", null, null, IntPtr.Zero);
+            int bits = GetDeviceCaps(dc, 12) * GetDeviceCaps(dc, 14);
+            DeleteDC(dc);
+            return bits;
+        }
 
         internal static bool CanProceed() => true;
 
         internal static bool CheckPreconditions() => true;
 
-        internal static void ReleaseHandle(IntPtr a) { }
+        internal static void ReleaseHandle(IntPtr a) => Marshal.FreeHGlobal(a);
 
-        internal static void DisposeObject(object a) { }
+        internal static void DisposeObject(object a) => (a as IDisposable)?.Dispose();
 
-        internal static bool IsValidHandle(IntPtr a, IntPtr f) => true;
+        internal static bool IsValidHandle(IntPtr a, IntPtr f) => a == f;
 
-        internal static short ToShortFlag(bool a) => 0;
+        internal static short ToShortFlag(bool a) => (short)(a ? 1 : 0);
 
-        internal static int CompareObjects(object a, object f) => 0;
+        internal static int CompareObjects(object a, object f) => System.Collections.Comparer.Default.Compare(a, f);
 
-        internal static void SendMessageTo(object a, IntPtr f, bool ab) { }
+        internal static void SendMessageTo(object a, IntPtr f, bool ab) => Marshal.StructureToPtr(a, f, ab);
 
-        internal static bool IsSameHandle(IntPtr a, IntPtr f) => true;
+        internal static bool IsSameHandle(IntPtr a, IntPtr f) => a == f;
 
         private const short PrimaryCode = 1;
 

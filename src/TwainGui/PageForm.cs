@@ -43,7 +43,7 @@ namespace TwainGui
             Text = "Page";
             MenuStrip menu = new MenuStrip();
             menu.Items.Add("Save As...", null, (s, e) => SaveAs());
-            PictureBox picture = new PictureBox { Image = page, Dock = DockStyle.Fill, SizeMode = PictureBoxSizeMode.CenterImage };
+            PictureBox picture = new PictureBox { Image = page, Dock = DockStyle.Fill, SizeMode = PictureBoxSizeMode.Zoom };
             Controls.Add(picture);
             Controls.Add(menu);
             MainMenuStrip = menu;

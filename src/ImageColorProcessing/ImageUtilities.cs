@@ -246,15 +246,15 @@ namespace ImageColorProcessing
 
                         // If adding the remainder would push a channel past 255, that channel is
                         // set to 255. The other two are set to half of its headroom plus the
-                        // remainder. For example, with rgb[0]=240 and rgbNoise=30, 240>225, so the
-                        // others become (15+30)/2=22.
+                        // remainder, at most 255. For example, with rgb[0]=240 and rgbNoise=30,
+                        // 240>225, so the others become (15+30)/2=22.
                         if (rgbNoise > 0)
                         {
                             if (rgb[0] > (255 - rgbNoise))
                             {
                                 jump = 1;
 
-                                rgbSum += rgbAvg = ((255 - rgb[0] + rgbNoise) / 2);
+                                rgbSum += rgbAvg = Math.Min((255 - rgb[0] + rgbNoise) / 2, 255);
 
                                 rgb[0] = 255;
                                 rgb[1] = (byte)rgbAvg;
@@ -264,7 +264,7 @@ namespace ImageColorProcessing
                             {
                                 jump = 1;
 
-                                rgbSum += rgbAvg = ((255 - rgb[1] + rgbNoise) / 2);
+                                rgbSum += rgbAvg = Math.Min((255 - rgb[1] + rgbNoise) / 2, 255);
 
                                 rgb[0] = (byte)rgbAvg;
                                 rgb[1] = 255;
@@ -274,7 +274,7 @@ namespace ImageColorProcessing
                             {
                                 jump = 1;
 
-                                rgbSum += rgbAvg = ((255 - rgb[2] + rgbNoise) / 2);
+                                rgbSum += rgbAvg = Math.Min((255 - rgb[2] + rgbNoise) / 2, 255);
 
                                 rgb[0] = (byte)rgbAvg;
                                 rgb[1] = (byte)rgbAvg;
@@ -348,7 +348,7 @@ namespace ImageColorProcessing
                     PixelFormat.Format32bppArgb);
 
 
-                byte rndR, rndG, rndB;
+                int rndR, rndG, rndB;
                 byte[] clr = new byte[4];
 
                 int lowBound = 0;
@@ -367,9 +367,9 @@ namespace ImageColorProcessing
                             0,
                             4);
                         // Next excludes highBound, so each draw falls in lowBound..highBound-1.
-                        rndR = (byte)randObj.Next(lowBound, highBound);
-                        rndG = (byte)randObj.Next(lowBound, highBound);
-                        rndB = (byte)randObj.Next(lowBound, highBound);
+                        rndR = randObj.Next(lowBound, highBound);
+                        rndG = randObj.Next(lowBound, highBound);
+                        rndB = randObj.Next(lowBound, highBound);
 
                         int tmp;
 

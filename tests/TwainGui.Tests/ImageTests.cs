@@ -72,10 +72,16 @@ namespace TwainGui.Tests
             Bitmap grey = Filled(32, 32, Color.Gray);
             Assert.Same(grey, ImageUtilities.BitmapAdjuster.AddMonochromaticNoise(grey, 0.5f));
             Assert.False(Equal(grey, Filled(32, 32, Color.Gray)));
+            Bitmap black = ImageUtilities.BitmapAdjuster.AddMonochromaticNoise(Filled(32, 32, Color.Black), 1f);
+            for (int i = 0; i < 32 * 32; ++i)
+            {
+                Assert.Contains(black.GetPixel(i % 32, i / 32).ToArgb(), new[] { Color.Black.ToArgb(), Color.White.ToArgb() });
+            }
 
             Bitmap polychromatic = Varied(32);
             Assert.Same(polychromatic, ImageUtilities.BitmapAdjuster.AddPolychromaticNoise(polychromatic, 0.5f));
             Assert.False(Equal(polychromatic, Varied(32)));
+            Assert.True(Predicates.IsAboveLevel(ImageUtilities.BitmapAdjuster.AddPolychromaticNoise(Filled(32, 32, Color.Black), 1f), 240));
 
             Bitmap uneven = Varied(32);
             Assert.Same(uneven, ImageUtilities.BitmapAdjuster.AddUnevenNoise(uneven, 1f));

@@ -9,8 +9,8 @@ namespace TwainNative
     [StructLayout(LayoutKind.Sequential, Pack = 2)]
     internal struct WinMessage
     {
-        public IntPtr bZTPcGo3P;
+        public IntPtr MessagePointer;
 
-        public short HYE1YcpoR;
+        public short MessageCode;
     }
 }

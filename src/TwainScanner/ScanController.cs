@@ -86,7 +86,7 @@ namespace TwainScanner
             TwainVersion version = new TwainVersion { MajorNum = 1, MinorNum = 0, Language = SecondaryCode, Country = PrimaryCode, Info = "1.0" };
             appIdentity = new TwainIdentity { Id = IntPtr.Zero, Version = version, ProtocolMajor = 1, ProtocolMinor = 9, SupportedGroups = (int)(AccessFlags.Flag1 | AccessFlags.Flag2), Manufacturer = "TwainGui", ProductFamily = "TwainGui", ProductName = "TwainGui" };
             sourceIdentity = new TwainIdentity();
-            eventMessage.bZTPcGo3P = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(ScanState)));
+            eventMessage.MessagePointer = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(ScanState)));
         }
 
         public bool IsEnabled() => enabled;
@@ -154,8 +154,8 @@ namespace TwainScanner
             TwainIdentity app = (TwainIdentity)appIdentity;
             DsmEntryParent(app, IntPtr.Zero, AccessFlags.Flag1, ResultCode.Code4, CodeKind.Delta, ref windowHandle);
             app.Id = IntPtr.Zero;
-            ReleaseHandle(eventMessage.bZTPcGo3P);
-            eventMessage.bZTPcGo3P = IntPtr.Zero;
+            ReleaseHandle(eventMessage.MessagePointer);
+            eventMessage.MessagePointer = IntPtr.Zero;
         }
 
         /// <summary>
@@ -216,12 +216,12 @@ namespace TwainScanner
             if (CheckPreconditions() && CanProceed())
             {
                 scanState.PointY = (short)(position >> 16);
-                SendMessageTo((object)scanState, eventMessage.bZTPcGo3P, false);
+                SendMessageTo((object)scanState, eventMessage.MessagePointer, false);
             }
 
             // Cleared before the driver call so the code checked below comes only from this
             // message, not from an earlier one.
-            eventMessage.HYE1YcpoR = 0;
+            eventMessage.MessageCode = 0;
             // Passes the application identity first and the source identity second, with
             // eventMessage by reference so the driver can write its result code into it.
             StatusCode result = DsEntryMessage((TwainIdentity)appIdentity, (TwainIdentity)sourceIdentity, AccessFlags.Flag1, ResultCode.Code2, CodeKind.Eta, ref eventMessage);
@@ -229,19 +229,19 @@ namespace TwainScanner
             {
                 return Level.Minus1;
             }
-            if (eventMessage.HYE1YcpoR == 257)
+            if (eventMessage.MessageCode == 257)
             {
                 return Level.Level1;
             }
-            if (eventMessage.HYE1YcpoR == 258)
+            if (eventMessage.MessageCode == 258)
             {
                 return Level.Level2;
             }
-            if (eventMessage.HYE1YcpoR == 259)
+            if (eventMessage.MessageCode == 259)
             {
                 return Level.Level3;
             }
-            if (eventMessage.HYE1YcpoR == 260)
+            if (eventMessage.MessageCode == 260)
             {
                 return Level.Level4;
             }
@@ -267,7 +267,7 @@ namespace TwainScanner
         /// </summary>
         public void ApplyEventCode()
         {
-            if (eventMessage.HYE1YcpoR == 258 || eventMessage.HYE1YcpoR == 259)
+            if (eventMessage.MessageCode == 258 || eventMessage.MessageCode == 259)
             {
                 ClearState();
             }

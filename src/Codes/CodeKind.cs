@@ -5,16 +5,16 @@ namespace Codes
     /// </summary>
     internal enum CodeKind : short
     {
-        Alpha = 0x0001, // MSG_GET
-        Beta = 0x0003, // MSG_GETDEFAULT
-        Gamma = 0x0301, // MSG_OPENDSM
-        Delta = 0x0302, // MSG_CLOSEDSM
-        Epsilon = 0x0401, // MSG_OPENDS
-        Zeta = 0x0402, // MSG_CLOSEDS
-        Eta = 0x0601, // MSG_PROCESSEVENT
-        Theta = 0x0403, // MSG_USERSELECT
-        Iota = 0x0501, // MSG_DISABLEDS
-        Kappa = 0x0502, // MSG_ENABLEDS
-        Lambda = 0x0701 // MSG_ENDXFER
+        Get = 0x0001, // MSG_GET
+        GetDefault = 0x0003, // MSG_GETDEFAULT
+        OpenDsm = 0x0301, // MSG_OPENDSM
+        CloseDsm = 0x0302, // MSG_CLOSEDSM
+        OpenDs = 0x0401, // MSG_OPENDS
+        CloseDs = 0x0402, // MSG_CLOSEDS
+        ProcessEvent = 0x0601, // MSG_PROCESSEVENT
+        UserSelect = 0x0403, // MSG_USERSELECT
+        DisableDs = 0x0501, // MSG_DISABLEDS
+        EnableDs = 0x0502, // MSG_ENABLEDS
+        EndTransfer = 0x0701 // MSG_ENDXFER
     }
 }

@@ -31,14 +31,14 @@ namespace TwainGui
         public bool PreFilterMessage(ref Message m)
         {
             Level level = scanner.HandleMessage(ref m);
-            if (level == Level.Level1)
+            if (level == Level.TransferReady)
             {
                 foreach (IntPtr dib in scanner.GetPendingEvents())
                 {
                     new PageForm(dib).Show();
                 }
             }
-            else if (level == Level.Level2 || level == Level.Level3)
+            else if (level == Level.CloseRequest || level == Level.CloseOk)
             {
                 scanner.ApplyEventCode();
             }
@@ -46,7 +46,7 @@ namespace TwainGui
             {
                 Filter(false);
             }
-            return level != Level.Minus1;
+            return level != Level.NotSourceEvent;
         }
 
         protected override void OnHandleCreated(EventArgs e)

@@ -84,7 +84,7 @@ namespace TwainScanner
         public ScanController()
         {
             TwainVersion version = new TwainVersion { MajorNum = 1, MinorNum = 0, Language = SecondaryCode, Country = PrimaryCode, Info = "1.0" };
-            appIdentity = new TwainIdentity { Id = IntPtr.Zero, Version = version, ProtocolMajor = 1, ProtocolMinor = 9, SupportedGroups = (int)(AccessFlags.Flag1 | AccessFlags.Flag2), Manufacturer = "TwainGui", ProductFamily = "TwainGui", ProductName = "TwainGui" };
+            appIdentity = new TwainIdentity { Id = IntPtr.Zero, Version = version, ProtocolMajor = 1, ProtocolMinor = 9, SupportedGroups = (int)(AccessFlags.Control | AccessFlags.Image), Manufacturer = "TwainGui", ProductFamily = "TwainGui", ProductName = "TwainGui" };
             sourceIdentity = new TwainIdentity();
             eventMessage.MessagePointer = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(ScanState)));
         }
@@ -100,12 +100,12 @@ namespace TwainScanner
             ClearState();
             TwainIdentity app = (TwainIdentity)appIdentity;
             TwainIdentity source = (TwainIdentity)sourceIdentity;
-            if (!a || DsmEntryIdentity(app, IntPtr.Zero, AccessFlags.Flag1, ResultCode.Code3, CodeKind.Epsilon, source) != StatusCode.Code0)
+            if (!a || DsmEntryIdentity(app, IntPtr.Zero, AccessFlags.Control, ResultCode.Identity, CodeKind.OpenDs, source) != StatusCode.Success)
             {
                 return;
             }
             NativeLayout.NativeHeader ui = new NativeLayout.NativeHeader { ShowUI = ToShortFlag(true), ModalUI = ToShortFlag(true), ParentHand = windowHandle };
-            enabled = DsEntryHeader(app, source, AccessFlags.Flag1, ResultCode.Code9, CodeKind.Kappa, ui) == StatusCode.Code0;
+            enabled = DsEntryHeader(app, source, AccessFlags.Control, ResultCode.UserInterface, CodeKind.EnableDs, ui) == StatusCode.Success;
             if (!enabled)
             {
                 ClearState();
@@ -120,17 +120,17 @@ namespace TwainScanner
         {
             windowHandle = a;
             TwainIdentity app = (TwainIdentity)appIdentity;
-            if (DsmEntryParent(app, IntPtr.Zero, AccessFlags.Flag1, ResultCode.Code4, CodeKind.Gamma, ref windowHandle) == StatusCode.Code0
-                && DsmEntryIdentity(app, IntPtr.Zero, AccessFlags.Flag1, ResultCode.Code3, CodeKind.Beta, (TwainIdentity)sourceIdentity) != StatusCode.Code0)
+            if (DsmEntryParent(app, IntPtr.Zero, AccessFlags.Control, ResultCode.Parent, CodeKind.OpenDsm, ref windowHandle) == StatusCode.Success
+                && DsmEntryIdentity(app, IntPtr.Zero, AccessFlags.Control, ResultCode.Identity, CodeKind.GetDefault, (TwainIdentity)sourceIdentity) != StatusCode.Success)
             {
-                DsmEntryParent(app, IntPtr.Zero, AccessFlags.Flag1, ResultCode.Code4, CodeKind.Delta, ref windowHandle);
+                DsmEntryParent(app, IntPtr.Zero, AccessFlags.Control, ResultCode.Parent, CodeKind.CloseDsm, ref windowHandle);
                 app.Id = IntPtr.Zero;
             }
         }
 
         /// <summary>
         /// Disables and closes an open source. Its Id goes back to zero, so HandleMessage answers
-        /// Minus1 again.
+        /// NotSourceEvent again.
         /// </summary>
         public void ClearState()
         {
@@ -140,9 +140,9 @@ namespace TwainScanner
             {
                 if (enabled)
                 {
-                    DsEntryHeader(app, source, AccessFlags.Flag1, ResultCode.Code9, CodeKind.Iota, new NativeLayout.NativeHeader());
+                    DsEntryHeader(app, source, AccessFlags.Control, ResultCode.UserInterface, CodeKind.DisableDs, new NativeLayout.NativeHeader());
                 }
-                DsmEntryIdentity(app, IntPtr.Zero, AccessFlags.Flag1, ResultCode.Code3, CodeKind.Zeta, source);
+                DsmEntryIdentity(app, IntPtr.Zero, AccessFlags.Control, ResultCode.Identity, CodeKind.CloseDs, source);
                 source.Id = IntPtr.Zero;
             }
             enabled = false;
@@ -152,7 +152,7 @@ namespace TwainScanner
         {
             ClearState();
             TwainIdentity app = (TwainIdentity)appIdentity;
-            DsmEntryParent(app, IntPtr.Zero, AccessFlags.Flag1, ResultCode.Code4, CodeKind.Delta, ref windowHandle);
+            DsmEntryParent(app, IntPtr.Zero, AccessFlags.Control, ResultCode.Parent, CodeKind.CloseDsm, ref windowHandle);
             app.Id = IntPtr.Zero;
             ReleaseHandle(eventMessage.MessagePointer);
             eventMessage.MessagePointer = IntPtr.Zero;
@@ -171,14 +171,14 @@ namespace TwainScanner
             while (!IsValidHandle(source.Id, IntPtr.Zero))
             {
                 IntPtr dib = IntPtr.Zero;
-                if (DsEntryImageInfo(app, source, AccessFlags.Flag2, ResultCode.Code257, CodeKind.Alpha, new TwainImageInfo()) != StatusCode.Code0
-                    || DsEntryHandle(app, source, AccessFlags.Flag2, ResultCode.Code260, CodeKind.Alpha, ref dib) != StatusCode.Code6)
+                if (DsEntryImageInfo(app, source, AccessFlags.Image, ResultCode.ImageInfo, CodeKind.Get, new TwainImageInfo()) != StatusCode.Success
+                    || DsEntryHandle(app, source, AccessFlags.Image, ResultCode.ImageNativeTransfer, CodeKind.Get, ref dib) != StatusCode.TransferDone)
                 {
                     ClearState();
                     break;
                 }
                 pages.Add(dib);
-                if (DsEntryPacked(app, source, AccessFlags.Flag1, ResultCode.Code5, CodeKind.Lambda, ref pending) != StatusCode.Code0)
+                if (DsEntryPacked(app, source, AccessFlags.Control, ResultCode.PendingTransfers, CodeKind.EndTransfer, ref pending) != StatusCode.Success)
                 {
                     ClearState();
                     break;
@@ -192,15 +192,15 @@ namespace TwainScanner
         }
 
         /// <summary>
-        /// Turns one window message into a scanner event level. It returns Minus1 when the driver
-        /// call returns Code5, Level1 to Level4 for message codes 257 to 260, and Level0 for
-        /// anything else.
+        /// Turns one window message into a scanner event level. It returns NotSourceEvent when the
+        /// driver call returns NotDsEvent, TransferReady to DeviceEvent for message codes 257 to
+        /// 260, and NoMessage for anything else.
         /// </summary>
         public Level HandleMessage(ref System.Windows.Forms.Message a)
         {
             if (IsValidHandle(((TwainIdentity)sourceIdentity).Id, IntPtr.Zero))
             {
-                return Level.Minus1;
+                return Level.NotSourceEvent;
             }
 
             // The low 16 bits hold x and the high 16 bits hold y, so 0x00C80064 gives x 100 and y
@@ -224,28 +224,28 @@ namespace TwainScanner
             eventMessage.MessageCode = 0;
             // Passes the application identity first and the source identity second, with
             // eventMessage by reference so the driver can write its result code into it.
-            StatusCode result = DsEntryMessage((TwainIdentity)appIdentity, (TwainIdentity)sourceIdentity, AccessFlags.Flag1, ResultCode.Code2, CodeKind.Eta, ref eventMessage);
-            if (result == StatusCode.Code5)
+            StatusCode result = DsEntryMessage((TwainIdentity)appIdentity, (TwainIdentity)sourceIdentity, AccessFlags.Control, ResultCode.Event, CodeKind.ProcessEvent, ref eventMessage);
+            if (result == StatusCode.NotDsEvent)
             {
-                return Level.Minus1;
+                return Level.NotSourceEvent;
             }
             if (eventMessage.MessageCode == 257)
             {
-                return Level.Level1;
+                return Level.TransferReady;
             }
             if (eventMessage.MessageCode == 258)
             {
-                return Level.Level2;
+                return Level.CloseRequest;
             }
             if (eventMessage.MessageCode == 259)
             {
-                return Level.Level3;
+                return Level.CloseOk;
             }
             if (eventMessage.MessageCode == 260)
             {
-                return Level.Level4;
+                return Level.DeviceEvent;
             }
-            return Level.Level0;
+            return Level.NoMessage;
         }
 
         /// <summary>
@@ -256,9 +256,9 @@ namespace TwainScanner
             TwainIdentity app = (TwainIdentity)appIdentity;
             if (IsValidHandle(app.Id, IntPtr.Zero))
             {
-                DsmEntryParent(app, IntPtr.Zero, AccessFlags.Flag1, ResultCode.Code4, CodeKind.Gamma, ref windowHandle);
+                DsmEntryParent(app, IntPtr.Zero, AccessFlags.Control, ResultCode.Parent, CodeKind.OpenDsm, ref windowHandle);
             }
-            DsmEntryIdentity(app, IntPtr.Zero, AccessFlags.Flag1, ResultCode.Code3, CodeKind.Theta, (TwainIdentity)sourceIdentity);
+            DsmEntryIdentity(app, IntPtr.Zero, AccessFlags.Control, ResultCode.Identity, CodeKind.UserSelect, (TwainIdentity)sourceIdentity);
         }
 
         /// <summary>

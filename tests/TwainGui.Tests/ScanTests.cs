@@ -62,16 +62,16 @@ namespace TwainGui.Tests
             Assert.True(scanner.IsEnabled());
 
             Message message = Message.Create(IntPtr.Zero, 0x200, IntPtr.Zero, IntPtr.Zero);
-            Assert.Equal(Level.Level1, scanner.HandleMessage(ref message));
+            Assert.Equal(Level.TransferReady, scanner.HandleMessage(ref message));
             ArrayList pages = scanner.GetPendingEvents();
             Assert.Equal(2, pages.Count);
             AssertSaved((IntPtr)pages[0], "red.png", 5, 3, Color.Red);
             AssertSaved((IntPtr)pages[1], "blue-copy.BMP", 4, 6, Color.Blue);
 
-            Assert.Equal(Level.Level2, scanner.HandleMessage(ref message));
+            Assert.Equal(Level.CloseRequest, scanner.HandleMessage(ref message));
             scanner.ApplyEventCode();
             Assert.False(scanner.IsEnabled());
-            Assert.Equal(Level.Minus1, scanner.HandleMessage(ref message));
+            Assert.Equal(Level.NotSourceEvent, scanner.HandleMessage(ref message));
             Assert.Empty(scanner.GetPendingEvents());
             scanner.Release();
         }
@@ -85,7 +85,7 @@ namespace TwainGui.Tests
             scanner.SetEnabled(true);
             Assert.False(scanner.IsEnabled());
             Message message = Message.Create(IntPtr.Zero, 0x200, IntPtr.Zero, IntPtr.Zero);
-            Assert.Equal(Level.Minus1, scanner.HandleMessage(ref message));
+            Assert.Equal(Level.NotSourceEvent, scanner.HandleMessage(ref message));
             scanner.Release();
         }
 

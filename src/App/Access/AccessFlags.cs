@@ -8,7 +8,7 @@ namespace App.Access
     [Flags]
     internal enum AccessFlags
     {
-        Flag1 = 1, // DG_CONTROL
-        Flag2 = 2 // DG_IMAGE
+        Control = 1, // DG_CONTROL
+        Image = 2 // DG_IMAGE
     }
 }

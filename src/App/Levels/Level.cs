@@ -5,11 +5,11 @@ namespace App.Levels
     /// </summary>
     public enum Level
     {
-        Minus1 = -1, // not a source event
-        Level0 = 0, // a source event with no message
-        Level1 = 1, // MSG_XFERREADY (257)
-        Level2 = 2, // MSG_CLOSEDSREQ (258)
-        Level3 = 3, // MSG_CLOSEDSOK (259)
-        Level4 = 4 // MSG_DEVICEEVENT (260)
+        NotSourceEvent = -1, // not a source event
+        NoMessage = 0, // a source event with no message
+        TransferReady = 1, // MSG_XFERREADY (257)
+        CloseRequest = 2, // MSG_CLOSEDSREQ (258)
+        CloseOk = 3, // MSG_CLOSEDSOK (259)
+        DeviceEvent = 4 // MSG_DEVICEEVENT (260)
     }
 }

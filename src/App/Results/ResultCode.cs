@@ -5,13 +5,13 @@ namespace App.Results
     /// </summary>
     internal enum ResultCode : short
     {
-        Code2 = 2, // DAT_EVENT
-        Code3 = 3, // DAT_IDENTITY
-        Code4 = 4, // DAT_PARENT
-        Code5 = 5, // DAT_PENDINGXFERS
-        Code8 = 8, // DAT_STATUS
-        Code9 = 9, // DAT_USERINTERFACE
-        Code257 = 0x101, // DAT_IMAGEINFO
-        Code260 = 0x104 // DAT_IMAGENATIVEXFER
+        Event = 2, // DAT_EVENT
+        Identity = 3, // DAT_IDENTITY
+        Parent = 4, // DAT_PARENT
+        PendingTransfers = 5, // DAT_PENDINGXFERS
+        Status = 8, // DAT_STATUS
+        UserInterface = 9, // DAT_USERINTERFACE
+        ImageInfo = 0x101, // DAT_IMAGEINFO
+        ImageNativeTransfer = 0x104 // DAT_IMAGENATIVEXFER
     }
 }

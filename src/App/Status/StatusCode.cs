@@ -5,10 +5,10 @@ namespace App.Status
     /// </summary>
     internal enum StatusCode : short
     {
-        Code0 = 0, // TWRC_SUCCESS
-        Code1 = 1, // TWRC_FAILURE
-        Code4 = 4, // TWRC_DSEVENT
-        Code5 = 5, // TWRC_NOTDSEVENT
-        Code6 = 6 // TWRC_XFERDONE
+        Success = 0, // TWRC_SUCCESS
+        Failure = 1, // TWRC_FAILURE
+        DsEvent = 4, // TWRC_DSEVENT
+        NotDsEvent = 5, // TWRC_NOTDSEVENT
+        TransferDone = 6 // TWRC_XFERDONE
     }
 }

@@ -98,14 +98,12 @@ namespace TwainScanner
         public void SetEnabled(bool a)
         {
             ClearState();
-            TwainIdentity app = (TwainIdentity)appIdentity;
-            TwainIdentity source = (TwainIdentity)sourceIdentity;
-            if (!a || DsmEntryIdentity(app, IntPtr.Zero, AccessFlags.Control, ResultCode.Identity, CodeKind.OpenDs, source) != StatusCode.Success)
+            if (!a || DsmEntryIdentity(appIdentity, IntPtr.Zero, AccessFlags.Control, ResultCode.Identity, CodeKind.OpenDs, sourceIdentity) != StatusCode.Success)
             {
                 return;
             }
             NativeLayout.NativeHeader ui = new NativeLayout.NativeHeader { ShowUI = ToShortFlag(true), ModalUI = ToShortFlag(true), ParentHand = windowHandle };
-            enabled = DsEntryHeader(app, source, AccessFlags.Control, ResultCode.UserInterface, CodeKind.EnableDs, ui) == StatusCode.Success;
+            enabled = DsEntryHeader(appIdentity, sourceIdentity, AccessFlags.Control, ResultCode.UserInterface, CodeKind.EnableDs, ui) == StatusCode.Success;
             if (!enabled)
             {
                 ClearState();
@@ -119,12 +117,11 @@ namespace TwainScanner
         public void SetWindowHandle(IntPtr a)
         {
             windowHandle = a;
-            TwainIdentity app = (TwainIdentity)appIdentity;
-            if (DsmEntryParent(app, IntPtr.Zero, AccessFlags.Control, ResultCode.Parent, CodeKind.OpenDsm, ref windowHandle) == StatusCode.Success
-                && DsmEntryIdentity(app, IntPtr.Zero, AccessFlags.Control, ResultCode.Identity, CodeKind.GetDefault, (TwainIdentity)sourceIdentity) != StatusCode.Success)
+            if (DsmEntryParent(appIdentity, IntPtr.Zero, AccessFlags.Control, ResultCode.Parent, CodeKind.OpenDsm, ref windowHandle) == StatusCode.Success
+                && DsmEntryIdentity(appIdentity, IntPtr.Zero, AccessFlags.Control, ResultCode.Identity, CodeKind.GetDefault, sourceIdentity) != StatusCode.Success)
             {
-                DsmEntryParent(app, IntPtr.Zero, AccessFlags.Control, ResultCode.Parent, CodeKind.CloseDsm, ref windowHandle);
-                app.Id = IntPtr.Zero;
+                DsmEntryParent(appIdentity, IntPtr.Zero, AccessFlags.Control, ResultCode.Parent, CodeKind.CloseDsm, ref windowHandle);
+                appIdentity.Id = IntPtr.Zero;
             }
         }
 
@@ -134,16 +131,14 @@ namespace TwainScanner
         /// </summary>
         public void ClearState()
         {
-            TwainIdentity app = (TwainIdentity)appIdentity;
-            TwainIdentity source = (TwainIdentity)sourceIdentity;
-            if (!IsValidHandle(source.Id, IntPtr.Zero))
+            if (!IsValidHandle(sourceIdentity.Id, IntPtr.Zero))
             {
                 if (enabled)
                 {
-                    DsEntryHeader(app, source, AccessFlags.Control, ResultCode.UserInterface, CodeKind.DisableDs, new NativeLayout.NativeHeader());
+                    DsEntryHeader(appIdentity, sourceIdentity, AccessFlags.Control, ResultCode.UserInterface, CodeKind.DisableDs, new NativeLayout.NativeHeader());
                 }
-                DsmEntryIdentity(app, IntPtr.Zero, AccessFlags.Control, ResultCode.Identity, CodeKind.CloseDs, source);
-                source.Id = IntPtr.Zero;
+                DsmEntryIdentity(appIdentity, IntPtr.Zero, AccessFlags.Control, ResultCode.Identity, CodeKind.CloseDs, sourceIdentity);
+                sourceIdentity.Id = IntPtr.Zero;
             }
             enabled = false;
         }
@@ -151,9 +146,8 @@ namespace TwainScanner
         public void Release()
         {
             ClearState();
-            TwainIdentity app = (TwainIdentity)appIdentity;
-            DsmEntryParent(app, IntPtr.Zero, AccessFlags.Control, ResultCode.Parent, CodeKind.CloseDsm, ref windowHandle);
-            app.Id = IntPtr.Zero;
+            DsmEntryParent(appIdentity, IntPtr.Zero, AccessFlags.Control, ResultCode.Parent, CodeKind.CloseDsm, ref windowHandle);
+            appIdentity.Id = IntPtr.Zero;
             ReleaseHandle(eventMessage.MessagePointer);
             eventMessage.MessagePointer = IntPtr.Zero;
         }
@@ -165,20 +159,18 @@ namespace TwainScanner
         public System.Collections.ArrayList GetPendingEvents()
         {
             System.Collections.ArrayList pages = new System.Collections.ArrayList();
-            TwainIdentity app = (TwainIdentity)appIdentity;
-            TwainIdentity source = (TwainIdentity)sourceIdentity;
             PackedHeader pending = new PackedHeader();
-            while (!IsValidHandle(source.Id, IntPtr.Zero))
+            while (!IsValidHandle(sourceIdentity.Id, IntPtr.Zero))
             {
                 IntPtr dib = IntPtr.Zero;
-                if (DsEntryImageInfo(app, source, AccessFlags.Image, ResultCode.ImageInfo, CodeKind.Get, new TwainImageInfo()) != StatusCode.Success
-                    || DsEntryHandle(app, source, AccessFlags.Image, ResultCode.ImageNativeTransfer, CodeKind.Get, ref dib) != StatusCode.TransferDone)
+                if (DsEntryImageInfo(appIdentity, sourceIdentity, AccessFlags.Image, ResultCode.ImageInfo, CodeKind.Get, new TwainImageInfo()) != StatusCode.Success
+                    || DsEntryHandle(appIdentity, sourceIdentity, AccessFlags.Image, ResultCode.ImageNativeTransfer, CodeKind.Get, ref dib) != StatusCode.TransferDone)
                 {
                     ClearState();
                     break;
                 }
                 pages.Add(dib);
-                if (DsEntryPacked(app, source, AccessFlags.Control, ResultCode.PendingTransfers, CodeKind.EndTransfer, ref pending) != StatusCode.Success)
+                if (DsEntryPacked(appIdentity, sourceIdentity, AccessFlags.Control, ResultCode.PendingTransfers, CodeKind.EndTransfer, ref pending) != StatusCode.Success)
                 {
                     ClearState();
                     break;
@@ -198,7 +190,7 @@ namespace TwainScanner
         /// </summary>
         public Level HandleMessage(ref System.Windows.Forms.Message a)
         {
-            if (IsValidHandle(((TwainIdentity)sourceIdentity).Id, IntPtr.Zero))
+            if (IsValidHandle(sourceIdentity.Id, IntPtr.Zero))
             {
                 return Level.NotSourceEvent;
             }
@@ -216,7 +208,7 @@ namespace TwainScanner
             if (CheckPreconditions() && CanProceed())
             {
                 scanState.PointY = (short)(position >> 16);
-                SendMessageTo((object)scanState, eventMessage.MessagePointer, false);
+                SendMessageTo(scanState, eventMessage.MessagePointer, false);
             }
 
             // Cleared before the driver call so the code checked below comes only from this
@@ -224,7 +216,7 @@ namespace TwainScanner
             eventMessage.MessageCode = 0;
             // Passes the application identity first and the source identity second, with
             // eventMessage by reference so the driver can write its result code into it.
-            StatusCode result = DsEntryMessage((TwainIdentity)appIdentity, (TwainIdentity)sourceIdentity, AccessFlags.Control, ResultCode.Event, CodeKind.ProcessEvent, ref eventMessage);
+            StatusCode result = DsEntryMessage(appIdentity, sourceIdentity, AccessFlags.Control, ResultCode.Event, CodeKind.ProcessEvent, ref eventMessage);
             if (result == StatusCode.NotDsEvent)
             {
                 return Level.NotSourceEvent;
@@ -253,12 +245,11 @@ namespace TwainScanner
         /// </summary>
         public void UpdateMessageData()
         {
-            TwainIdentity app = (TwainIdentity)appIdentity;
-            if (IsValidHandle(app.Id, IntPtr.Zero))
+            if (IsValidHandle(appIdentity.Id, IntPtr.Zero))
             {
-                DsmEntryParent(app, IntPtr.Zero, AccessFlags.Control, ResultCode.Parent, CodeKind.OpenDsm, ref windowHandle);
+                DsmEntryParent(appIdentity, IntPtr.Zero, AccessFlags.Control, ResultCode.Parent, CodeKind.OpenDsm, ref windowHandle);
             }
-            DsmEntryIdentity(app, IntPtr.Zero, AccessFlags.Control, ResultCode.Identity, CodeKind.UserSelect, (TwainIdentity)sourceIdentity);
+            DsmEntryIdentity(appIdentity, IntPtr.Zero, AccessFlags.Control, ResultCode.Identity, CodeKind.UserSelect, sourceIdentity);
         }
 
         /// <summary>
@@ -310,9 +301,9 @@ namespace TwainScanner
 
         private IntPtr windowHandle;
 
-        private object appIdentity;
+        private TwainIdentity appIdentity;
 
-        private object sourceIdentity;
+        private TwainIdentity sourceIdentity;
 
         private WinMessage eventMessage;
 

@@ -476,8 +476,8 @@ namespace ImageColorProcessing
                         Marshal.Copy(new IntPtr(imgData.Scan0.ToInt64() + imgData.Stride * dspY + dspX * 4), clr, 0, 4);
                         green = helper == 0 ? clr[0] : helper == 1 ? clr[1] : clr[2];
 
-                        dspX = (int)(dspX + dx);
-                        dspY = (int)(dspY + dy);
+                        dspX = dspX + dx;
+                        dspY = dspY + dy;
 
                         Marshal.Copy(new IntPtr(imgData.Scan0.ToInt64() + imgData.Stride * dspY + dspX * 4), clr, 0, 4);
                         blue = helper == 0 ? clr[0] : helper == 1 ? clr[1] : clr[2];

@@ -20,7 +20,7 @@ namespace TwainGui
             Text = "TwainGui";
             MenuStrip menu = new MenuStrip();
             ToolStripMenuItem file = new ToolStripMenuItem("&File");
-            file.DropDownItems.Add("Select Source...", null, (s, e) => scanner.UpdateMessageData());
+            file.DropDownItems.Add("Select Source...", null, (s, e) => scanner.SelectSource());
             file.DropDownItems.Add("Acquire...", null, (s, e) => Acquire());
             file.DropDownItems.Add("Exit", null, (s, e) => Close());
             menu.Items.Add(file);
@@ -33,7 +33,7 @@ namespace TwainGui
             Level level = scanner.HandleMessage(ref m);
             if (level == Level.TransferReady)
             {
-                foreach (IntPtr dib in scanner.GetPendingEvents())
+                foreach (IntPtr dib in scanner.GetPendingPages())
                 {
                     new PageForm(dib).Show();
                 }

@@ -83,7 +83,7 @@ namespace TwainScanner
 
         public ScanController()
         {
-            TwainVersion version = new TwainVersion { MajorNum = 1, MinorNum = 0, Language = SecondaryCode, Country = PrimaryCode, Info = "1.0" };
+            TwainVersion version = new TwainVersion { MajorNum = 1, MinorNum = 0, Language = LanguageCode, Country = CountryCode, Info = "1.0" };
             appIdentity = new TwainIdentity { Id = IntPtr.Zero, Version = version, ProtocolMajor = 1, ProtocolMinor = 9, SupportedGroups = (int)(AccessFlags.Control | AccessFlags.Image), Manufacturer = "TwainGui", ProductFamily = "TwainGui", ProductName = "TwainGui" };
             sourceIdentity = new TwainIdentity();
             eventMessage.MessagePointer = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(ScanState)));
@@ -131,7 +131,7 @@ namespace TwainScanner
         /// </summary>
         public void ClearState()
         {
-            if (!IsValidHandle(sourceIdentity.Id, IntPtr.Zero))
+            if (!IsSameHandle(sourceIdentity.Id, IntPtr.Zero))
             {
                 if (enabled)
                 {
@@ -156,11 +156,11 @@ namespace TwainScanner
         /// Takes every pending page as a DIB handle. On a failure the source is closed and the
         /// pages taken so far are returned.
         /// </summary>
-        public System.Collections.ArrayList GetPendingEvents()
+        public System.Collections.ArrayList GetPendingPages()
         {
             System.Collections.ArrayList pages = new System.Collections.ArrayList();
             PackedHeader pending = new PackedHeader();
-            while (!IsValidHandle(sourceIdentity.Id, IntPtr.Zero))
+            while (!IsSameHandle(sourceIdentity.Id, IntPtr.Zero))
             {
                 IntPtr dib = IntPtr.Zero;
                 if (DsEntryImageInfo(appIdentity, sourceIdentity, AccessFlags.Image, ResultCode.ImageInfo, CodeKind.Get, new TwainImageInfo()) != StatusCode.Success
@@ -190,7 +190,7 @@ namespace TwainScanner
         /// </summary>
         public Level HandleMessage(ref System.Windows.Forms.Message a)
         {
-            if (IsValidHandle(sourceIdentity.Id, IntPtr.Zero))
+            if (IsSameHandle(sourceIdentity.Id, IntPtr.Zero))
             {
                 return Level.NotSourceEvent;
             }
@@ -243,9 +243,9 @@ namespace TwainScanner
         /// <summary>
         /// Lets the user pick the source, opening the source manager first when it is closed.
         /// </summary>
-        public void UpdateMessageData()
+        public void SelectSource()
         {
-            if (IsValidHandle(appIdentity.Id, IntPtr.Zero))
+            if (IsSameHandle(appIdentity.Id, IntPtr.Zero))
             {
                 DsmEntryParent(appIdentity, IntPtr.Zero, AccessFlags.Control, ResultCode.Parent, CodeKind.OpenDsm, ref windowHandle);
             }
@@ -267,7 +267,7 @@ namespace TwainScanner
         /// <summary>
         /// The screen's colour depth: bits per pixel (12) times planes (14).
         /// </summary>
-        public static int DefaultCode()
+        public static int GetScreenColorDepth()
         {
             IntPtr dc = CreateDC("DISPLAY", null, null, IntPtr.Zero);
             int bits = GetDeviceCaps(dc, 12) * GetDeviceCaps(dc, 14);
@@ -283,8 +283,6 @@ namespace TwainScanner
 
         internal static void DisposeObject(object a) => (a as IDisposable)?.Dispose();
 
-        internal static bool IsValidHandle(IntPtr a, IntPtr f) => a == f;
-
         internal static short ToShortFlag(bool a) => (short)(a ? 1 : 0);
 
         internal static int CompareObjects(object a, object f) => System.Collections.Comparer.Default.Compare(a, f);
@@ -293,9 +291,9 @@ namespace TwainScanner
 
         internal static bool IsSameHandle(IntPtr a, IntPtr f) => a == f;
 
-        private const short PrimaryCode = 1;
+        private const short CountryCode = 1;
 
-        private const short SecondaryCode = 13;
+        private const short LanguageCode = 13;
 
         private bool enabled;
 

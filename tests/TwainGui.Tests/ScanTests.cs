@@ -57,13 +57,13 @@ namespace TwainGui.Tests
             Environment.SetEnvironmentVariable("SCANNER_PAGES", MakePage("red.bmp", 5, 3, Color.Red) + ":" + MakePage("blue.bmp", 4, 6, Color.Blue));
             ScanController scanner = new ScanController();
             scanner.SetWindowHandle(IntPtr.Zero);
-            scanner.UpdateMessageData();
+            scanner.SelectSource();
             scanner.SetEnabled(true);
             Assert.True(scanner.IsEnabled());
 
             Message message = Message.Create(IntPtr.Zero, 0x200, IntPtr.Zero, IntPtr.Zero);
             Assert.Equal(Level.TransferReady, scanner.HandleMessage(ref message));
-            ArrayList pages = scanner.GetPendingEvents();
+            ArrayList pages = scanner.GetPendingPages();
             Assert.Equal(2, pages.Count);
             AssertSaved((IntPtr)pages[0], "red.png", 5, 3, Color.Red);
             AssertSaved((IntPtr)pages[1], "blue-copy.BMP", 4, 6, Color.Blue);
@@ -72,7 +72,7 @@ namespace TwainGui.Tests
             scanner.ApplyEventCode();
             Assert.False(scanner.IsEnabled());
             Assert.Equal(Level.NotSourceEvent, scanner.HandleMessage(ref message));
-            Assert.Empty(scanner.GetPendingEvents());
+            Assert.Empty(scanner.GetPendingPages());
             scanner.Release();
         }
 
@@ -92,7 +92,7 @@ namespace TwainGui.Tests
         [Fact]
         public void ScreenDepthIsBitsTimesPlanes()
         {
-            Assert.Equal(24, ScanController.DefaultCode());
+            Assert.Equal(24, ScanController.GetScreenColorDepth());
         }
 
         [Fact]

@@ -13,88 +13,89 @@ namespace ColorHelpers
         /// <summary>
         /// An opaque colour, each channel clamped to 0..255.
         /// </summary>
-        public static Color MakeColor(int a, int f, int ab)
+        public static Color MakeColor(int red, int green, int blue)
         {
-            return Color.FromArgb(ClampToRange(a, 255), ClampToRange(f, 255), ClampToRange(ab, 255));
+            return Color.FromArgb(ClampToRange(red, 255), ClampToRange(green, 255), ClampToRange(blue, 255));
         }
         /// <summary>
-        /// ab percent (0..100) of the way from a to f, alpha too.
+        /// The colour percent (0..100) of the way from start to end, alpha too.
         /// </summary>
-        public static Color Interpolate(Color a, Color f, int ab)
+        public static Color Interpolate(Color start, Color end, int percent)
         {
-            return Mix(a, f, ClampToRange(ab, 100), 100);
+            return Mix(start, end, ClampToRange(percent, 100), 100);
         }
         /// <summary>
-        /// f painted over a with opacity ab (0..255); a's alpha is kept.
+        /// foreground painted over background with opacity (0..255); background's alpha is kept.
         /// </summary>
-        public static Color Blend(Color a, Color f, int ab)
+        public static Color Blend(Color background, Color foreground, int opacity)
         {
-            return Color.FromArgb(a.A, LerpColor(a, f, ab));
+            return Color.FromArgb(background.A, LerpColor(background, foreground, opacity));
         }
         /// <summary>
-        /// a multiplied by f channel by channel, reached by ab percent from a; a's alpha is kept.
+        /// color multiplied by tint channel by channel, reached by percent from color; color's alpha is
+        /// kept.
         /// </summary>
-        public static Color Tint(Color a, Color f, int ab)
+        public static Color Tint(Color color, Color tint, int percent)
         {
-            return Interpolate(a, Color.FromArgb(a.A, a.R * f.R / 255, a.G * f.G / 255, a.B * f.B / 255), ab);
+            return Interpolate(color, Color.FromArgb(color.A, color.R * tint.R / 255, color.G * tint.G / 255, color.B * tint.B / 255), percent);
         }
-        public static int ClampToRange(int a, int f)
+        public static int ClampToRange(int value, int max)
         {
-            return Math.Max(0, Math.Min(a, f));
+            return Math.Max(0, Math.Min(value, max));
         }
         /// <summary>
-        /// The grey of level a*f/ab, clamped; Empty when ab is 0.
+        /// The grey of level value*multiplier/divisor, clamped; Empty when divisor is 0.
         /// </summary>
-        internal static Color ScaleColor(int a, int f, int ab)
+        internal static Color ScaleColor(int value, int multiplier, int divisor)
         {
-            if (ab == 0)
+            if (divisor == 0)
             {
                 return Color.Empty;
             }
-            int level = a * f / ab;
+            int level = value * multiplier / divisor;
             return MakeColor(level, level, level);
         }
         /// <summary>
-        /// Step a (clamped to 0..f) of f steps from black to the colour ab, with ab's alpha; Empty
-        /// when f is not positive.
+        /// The colour step of steps (step clamped to 0..steps) of the way from black to argb, with
+        /// argb's alpha; Empty when steps is not positive.
         /// </summary>
-        internal static Color CreateGradientColor(int a, int f, int ab)
+        internal static Color CreateGradientColor(int step, int steps, int argb)
         {
-            if (f <= 0)
+            if (steps <= 0)
             {
                 return Color.Empty;
             }
-            Color target = Color.FromArgb(ab);
-            int step = ClampToRange(a, f);
-            return Color.FromArgb(target.A, target.R * step / f, target.G * step / f, target.B * step / f);
+            Color target = Color.FromArgb(argb);
+            int clamped = ClampToRange(step, steps);
+            return Color.FromArgb(target.A, target.R * clamped / steps, target.G * clamped / steps, target.B * clamped / steps);
         }
         /// <summary>
-        /// How many steps of f cover |a|; 0 when f is not positive.
+        /// How many steps of size step cover |length|; 0 when step is not positive.
         /// </summary>
-        internal static int GetStepCount(int a, int f)
+        internal static int GetStepCount(int length, int step)
         {
-            return f <= 0 ? 0 : (int)Math.Ceiling(Math.Abs((double)a) / f);
+            return step <= 0 ? 0 : (int)Math.Ceiling(Math.Abs((double)length) / step);
         }
-        internal static Color LerpColor(Color a, Color f, int ab)
+        internal static Color LerpColor(Color start, Color end, int amount)
         {
-            return Mix(a, f, ClampToRange(ab, 255), 255);
+            return Mix(start, end, ClampToRange(amount, 255), 255);
         }
-        internal static int GetIndexOffset(int a, int f)
+        internal static int GetIndexOffset(int index, int size)
         {
-            return a * f;
+            return index * size;
         }
-        internal static double ScaleValue(double a, double f)
+        internal static double ScaleValue(double value, double factor)
         {
-            return a * f;
+            return value * factor;
         }
-        internal static double Normalize(double a)
+        internal static double Normalize(double value)
         {
-            return Math.Max(0, Math.Min(a, 1));
+            return Math.Max(0, Math.Min(value, 1));
         }
-        private static Color Mix(Color a, Color f, int part, int whole)
+        private static Color Mix(Color start, Color end, int part, int whole)
         {
-            return Color.FromArgb(a.A + (f.A - a.A) * part / whole, a.R + (f.R - a.R) * part / whole,
-                a.G + (f.G - a.G) * part / whole, a.B + (f.B - a.B) * part / whole);
+            return Color.FromArgb(start.A + (end.A - start.A) * part / whole, start.R + (end.R - start.R) * part / whole,
+                start.G + (end.G - start.G) * part / whole, start.B + (end.B - start.B) * part / whole);
         }
     }
 }

@@ -17,7 +17,7 @@ namespace GdiPlusInterop
         /// the ref argument and is released with GdipDisposeImage.
         /// </summary>
         [DllImport("gdiplus.dll", EntryPoint = "GdipCreateBitmapFromGdiDib", ExactSpelling = true)]
-        internal static extern int GdipCreateBitmapFromGdiDib(IntPtr bi, IntPtr dc, ref IntPtr bi2);
+        internal static extern int GdipCreateBitmapFromGdiDib(IntPtr bitmapInfo, IntPtr bitmapData, ref IntPtr bitmap);
         /// <summary>
         /// Unicode marshals the file name as the wide string GDI+ expects.
         /// </summary>
@@ -27,20 +27,20 @@ namespace GdiPlusInterop
         internal static extern int GdipDisposeImage(IntPtr image);
 
         /// <summary>
-        /// Saves a DIB, given as its BITMAPINFO f and its pixel bits ab, to the file a with the
-        /// encoder that lists the file's extension. False when none does or GDI+ fails.
+        /// Saves a DIB, given as its BITMAPINFO and its pixel bits, to the file with the encoder
+        /// that lists the file's extension. False when none does or GDI+ fails.
         /// </summary>
-        public static bool SaveDibToFile(string a, IntPtr f, IntPtr ab)
+        public static bool SaveDibToFile(string fileName, IntPtr bitmapInfo, IntPtr pixels)
         {
-            string extension = "*" + Path.GetExtension(a);
+            string extension = "*" + Path.GetExtension(fileName);
             ImageCodecInfo encoder = Array.Find(encoders, e => Array.Exists(e.FilenameExtension.Split(';'), x => string.Equals(x, extension, StringComparison.OrdinalIgnoreCase)));
             IntPtr bitmap = IntPtr.Zero;
-            if (encoder == null || GdipCreateBitmapFromGdiDib(f, ab, ref bitmap) != 0)
+            if (encoder == null || GdipCreateBitmapFromGdiDib(bitmapInfo, pixels, ref bitmap) != 0)
             {
                 return false;
             }
             Guid clsid = encoder.Clsid;
-            int status = GdipSaveImageToFile(bitmap, a, ref clsid, IntPtr.Zero);
+            int status = GdipSaveImageToFile(bitmap, fileName, ref clsid, IntPtr.Zero);
             GdipDisposeImage(bitmap);
             return status == 0;
         }

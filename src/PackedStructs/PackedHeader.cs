@@ -20,9 +20,9 @@ namespace PackedStructs
             return Code + Index / 65536f;
         }
 
-        public void SetScale(float ab)
+        public void SetScale(float scale)
         {
-            int value = (int)Math.Round(ab * 65536.0);
+            int value = (int)Math.Round(scale * 65536.0);
             Code = (short)(value >> 16);
             Index = (ushort)(value & 0xFFFF);
         }

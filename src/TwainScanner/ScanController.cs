@@ -21,50 +21,50 @@ namespace TwainScanner
         /// data the call expects.
         /// </summary>
         [DllImport("twain_32.dll", EntryPoint = "#1")]
-        private static extern StatusCode DsmEntryParent([In] [Out] TwainIdentity p0, [In] IntPtr p1, AccessFlags p2, ResultCode p3, CodeKind p4, ref IntPtr p5);
+        private static extern StatusCode DsmEntryParent([In] [Out] TwainIdentity origin, [In] IntPtr destination, AccessFlags group, ResultCode dataType, CodeKind message, ref IntPtr data);
 
         [DllImport("twain_32.dll", EntryPoint = "#1")]
-        private static extern StatusCode DsmEntryIdentity([In] [Out] TwainIdentity p0, [In] IntPtr p1, AccessFlags p2, ResultCode p3, CodeKind p4, [In] [Out] TwainIdentity p5);
+        private static extern StatusCode DsmEntryIdentity([In] [Out] TwainIdentity origin, [In] IntPtr destination, AccessFlags group, ResultCode dataType, CodeKind message, [In] [Out] TwainIdentity data);
 
         [DllImport("twain_32.dll", EntryPoint = "#1")]
-        private static extern StatusCode DsmEntryEvent([In] [Out] TwainIdentity p0, [In] IntPtr p1, AccessFlags p2, ResultCode p3, CodeKind p4, [In] [Out] TwainEvent p5);
+        private static extern StatusCode DsmEntryEvent([In] [Out] TwainIdentity origin, [In] IntPtr destination, AccessFlags group, ResultCode dataType, CodeKind message, [In] [Out] TwainEvent data);
 
         /// <summary>
         /// The Ds overloads take an identity as the second argument, where the Dsm overloads take a
         /// raw pointer.
         /// </summary>
         [DllImport("twain_32.dll", EntryPoint = "#1")]
-        private static extern StatusCode DsEntryHeader([In] [Out] TwainIdentity p0, [In] [Out] TwainIdentity p1, AccessFlags p2, ResultCode p3, CodeKind p4, NativeLayout.NativeHeader p5);
+        private static extern StatusCode DsEntryHeader([In] [Out] TwainIdentity origin, [In] [Out] TwainIdentity destination, AccessFlags group, ResultCode dataType, CodeKind message, NativeLayout.NativeHeader data);
 
         [DllImport("twain_32.dll", EntryPoint = "#1")]
-        private static extern StatusCode DsEntryMessage([In] [Out] TwainIdentity p0, [In] [Out] TwainIdentity p1, AccessFlags p2, ResultCode p3, CodeKind p4, ref WinMessage p5);
+        private static extern StatusCode DsEntryMessage([In] [Out] TwainIdentity origin, [In] [Out] TwainIdentity destination, AccessFlags group, ResultCode dataType, CodeKind message, ref WinMessage data);
 
         [DllImport("twain_32.dll", EntryPoint = "#1")]
-        private static extern StatusCode DsEntryEvent([In] [Out] TwainIdentity p0, [In] TwainIdentity p1, AccessFlags p2, ResultCode p3, CodeKind p4, [In] [Out] TwainEvent p5);
+        private static extern StatusCode DsEntryEvent([In] [Out] TwainIdentity origin, [In] TwainIdentity destination, AccessFlags group, ResultCode dataType, CodeKind message, [In] [Out] TwainEvent data);
 
         [DllImport("twain_32.dll", EntryPoint = "#1")]
-        private static extern StatusCode DsEntryImageInfo([In] [Out] TwainIdentity p0, [In] TwainIdentity p1, AccessFlags p2, ResultCode p3, CodeKind p4, [In] [Out] TwainImageInfo p5);
+        private static extern StatusCode DsEntryImageInfo([In] [Out] TwainIdentity origin, [In] TwainIdentity destination, AccessFlags group, ResultCode dataType, CodeKind message, [In] [Out] TwainImageInfo data);
 
         [DllImport("twain_32.dll", EntryPoint = "#1")]
-        private static extern StatusCode DsEntryNativeHeader([In] [Out] TwainIdentity p0, [In] TwainIdentity p1, AccessFlags p2, ResultCode p3, CodeKind p4, [In] [Out] Interop.NativeHeader p5);
+        private static extern StatusCode DsEntryNativeHeader([In] [Out] TwainIdentity origin, [In] TwainIdentity destination, AccessFlags group, ResultCode dataType, CodeKind message, [In] [Out] Interop.NativeHeader data);
 
         [DllImport("twain_32.dll", EntryPoint = "#1")]
-        private static extern StatusCode DsEntryHandle([In] [Out] TwainIdentity p0, [In] TwainIdentity p1, AccessFlags p2, ResultCode p3, CodeKind p4, ref IntPtr p5);
+        private static extern StatusCode DsEntryHandle([In] [Out] TwainIdentity origin, [In] TwainIdentity destination, AccessFlags group, ResultCode dataType, CodeKind message, ref IntPtr data);
 
         [DllImport("twain_32.dll", EntryPoint = "#1")]
-        private static extern StatusCode DsEntryPacked([In] [Out] TwainIdentity p0, [In] TwainIdentity p1, AccessFlags p2, ResultCode p3, CodeKind p4, ref PackedHeader p5);
+        private static extern StatusCode DsEntryPacked([In] [Out] TwainIdentity origin, [In] TwainIdentity destination, AccessFlags group, ResultCode dataType, CodeKind message, ref PackedHeader data);
 
         [DllImport("kernel32.dll", EntryPoint = "GlobalAlloc", ExactSpelling = true)]
-        internal static extern IntPtr GlobalAlloc(int p0, int p1);
+        internal static extern IntPtr GlobalAlloc(int flags, int bytes);
 
         [DllImport("kernel32.dll", EntryPoint = "GlobalLock", ExactSpelling = true)]
-        internal static extern IntPtr GlobalLock(IntPtr p0);
+        internal static extern IntPtr GlobalLock(IntPtr block);
 
         [DllImport("kernel32.dll", EntryPoint = "GlobalUnlock", ExactSpelling = true)]
-        internal static extern bool GlobalUnlock(IntPtr p0);
+        internal static extern bool GlobalUnlock(IntPtr block);
 
         [DllImport("kernel32.dll", EntryPoint = "GlobalFree", ExactSpelling = true)]
-        internal static extern IntPtr GlobalFree(IntPtr p0);
+        internal static extern IntPtr GlobalFree(IntPtr block);
 
         [DllImport("user32.dll", EntryPoint = "GetMessagePos", ExactSpelling = true)]
         private static extern int GetMessagePos();
@@ -73,13 +73,13 @@ namespace TwainScanner
         private static extern int GetMessageTime();
 
         [DllImport("gdi32.dll", EntryPoint = "GetDeviceCaps", ExactSpelling = true)]
-        private static extern int GetDeviceCaps(IntPtr p0, int p1);
+        private static extern int GetDeviceCaps(IntPtr dc, int index);
 
         [DllImport("gdi32.dll", EntryPoint = "CreateDC", CharSet = CharSet.Auto)]
-        private static extern IntPtr CreateDC(string p0, string p1, string p2, IntPtr p3);
+        private static extern IntPtr CreateDC(string driver, string device, string output, IntPtr initData);
 
         [DllImport("gdi32.dll", EntryPoint = "DeleteDC", ExactSpelling = true)]
-        private static extern bool DeleteDC(IntPtr p0);
+        private static extern bool DeleteDC(IntPtr dc);
 
         public ScanController()
         {
@@ -95,10 +95,10 @@ namespace TwainScanner
         /// Closes any open source; with true, opens the current source and enables it with its own
         /// user interface, and closes it again when either step fails.
         /// </summary>
-        public void SetEnabled(bool a)
+        public void SetEnabled(bool enable)
         {
             ClearState();
-            if (!a || DsmEntryIdentity(appIdentity, IntPtr.Zero, AccessFlags.Control, ResultCode.Identity, CodeKind.OpenDs, sourceIdentity) != StatusCode.Success)
+            if (!enable || DsmEntryIdentity(appIdentity, IntPtr.Zero, AccessFlags.Control, ResultCode.Identity, CodeKind.OpenDs, sourceIdentity) != StatusCode.Success)
             {
                 return;
             }
@@ -114,9 +114,9 @@ namespace TwainScanner
         /// Opens the source manager for the window and loads the default source; the manager is
         /// closed again when there is none.
         /// </summary>
-        public void SetWindowHandle(IntPtr a)
+        public void SetWindowHandle(IntPtr handle)
         {
-            windowHandle = a;
+            windowHandle = handle;
             if (DsmEntryParent(appIdentity, IntPtr.Zero, AccessFlags.Control, ResultCode.Parent, CodeKind.OpenDsm, ref windowHandle) == StatusCode.Success
                 && DsmEntryIdentity(appIdentity, IntPtr.Zero, AccessFlags.Control, ResultCode.Identity, CodeKind.GetDefault, sourceIdentity) != StatusCode.Success)
             {
@@ -188,7 +188,7 @@ namespace TwainScanner
         /// driver call returns NotDsEvent, TransferReady to DeviceEvent for message codes 257 to
         /// 260, and NoMessage for anything else.
         /// </summary>
-        public Level HandleMessage(ref System.Windows.Forms.Message a)
+        public Level HandleMessage(ref System.Windows.Forms.Message message)
         {
             if (IsSameHandle(sourceIdentity.Id, IntPtr.Zero))
             {
@@ -199,10 +199,10 @@ namespace TwainScanner
             // 200. The short casts keep negative coordinates from screens left of or above the
             // primary screen.
             int position = GetMessagePos();
-            scanState.WindowHandle = a.HWnd;
-            scanState.MessageId = a.Msg;
-            scanState.WParam = a.WParam;
-            scanState.LParam = a.LParam;
+            scanState.WindowHandle = message.HWnd;
+            scanState.MessageId = message.Msg;
+            scanState.WParam = message.WParam;
+            scanState.LParam = message.LParam;
             scanState.Time = GetMessageTime();
             scanState.PointX = (short)position;
             if (CheckPreconditions() && CanProceed())
@@ -279,17 +279,17 @@ namespace TwainScanner
 
         internal static bool CheckPreconditions() => true;
 
-        internal static void ReleaseHandle(IntPtr a) => Marshal.FreeHGlobal(a);
+        internal static void ReleaseHandle(IntPtr handle) => Marshal.FreeHGlobal(handle);
 
-        internal static void DisposeObject(object a) => (a as IDisposable)?.Dispose();
+        internal static void DisposeObject(object value) => (value as IDisposable)?.Dispose();
 
-        internal static short ToShortFlag(bool a) => (short)(a ? 1 : 0);
+        internal static short ToShortFlag(bool value) => (short)(value ? 1 : 0);
 
-        internal static int CompareObjects(object a, object f) => System.Collections.Comparer.Default.Compare(a, f);
+        internal static int CompareObjects(object first, object second) => System.Collections.Comparer.Default.Compare(first, second);
 
-        internal static void SendMessageTo(object a, IntPtr f, bool ab) => Marshal.StructureToPtr(a, f, ab);
+        internal static void SendMessageTo(object structure, IntPtr pointer, bool deleteOld) => Marshal.StructureToPtr(structure, pointer, deleteOld);
 
-        internal static bool IsSameHandle(IntPtr a, IntPtr f) => a == f;
+        internal static bool IsSameHandle(IntPtr first, IntPtr second) => first == second;
 
         private const short CountryCode = 1;
 

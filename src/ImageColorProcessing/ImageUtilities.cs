@@ -90,32 +90,33 @@ namespace ImageColorProcessing
 
 
             /// <summary>
-            /// Width/Height is within 0.01 of ratio; with flag, Height/Width may be instead.
+            /// Width/Height is within 0.01 of ratio; with eitherOrientation, Height/Width may be
+            /// instead.
             /// </summary>
-            public static bool CheckRatio(Bitmap image, double ratio, bool flag)
+            public static bool CheckRatio(Bitmap image, double ratio, bool eitherOrientation)
             {
                 return Math.Abs((double)image.Width / image.Height - ratio) <= 0.01
-                    || (flag && Math.Abs((double)image.Height / image.Width - ratio) <= 0.01);
+                    || (eitherOrientation && Math.Abs((double)image.Height / image.Width - ratio) <= 0.01);
             }
 
 
             /// <summary>
-            /// The image equals its mirror: left-right with flag, top-bottom without.
+            /// The image equals its mirror: left-right with leftRight, top-bottom without.
             /// </summary>
-            public static bool IsFlipped(Bitmap image, bool flag)
+            public static bool IsFlipped(Bitmap image, bool leftRight)
             {
-                return EveryPixel(image, (x, y, color) => color == (flag
+                return EveryPixel(image, (x, y, color) => color == (leftRight
                     ? image.GetPixel(image.Width - 1 - x, y)
                     : image.GetPixel(x, image.Height - 1 - y)));
             }
 
 
             /// <summary>
-            /// Every channel of every pixel is at most value with flag, at least value without.
+            /// Every channel of every pixel is at most value with atMost, at least value without.
             /// </summary>
-            public static bool IsInRange(Bitmap image, byte value, bool flag)
+            public static bool IsInRange(Bitmap image, byte value, bool atMost)
             {
-                return EveryPixel(image, (x, y, color) => flag
+                return EveryPixel(image, (x, y, color) => atMost
                     ? Math.Max(color.R, Math.Max(color.G, color.B)) <= value
                     : Math.Min(color.R, Math.Min(color.G, color.B)) >= value);
             }
@@ -128,24 +129,24 @@ namespace ImageColorProcessing
 
 
             /// <summary>
-            /// Every pixel within size of an edge has the top-left pixel's colour, which with flag
-            /// must be white.
+            /// Every pixel within size of an edge has the top-left pixel's colour, which with white
+            /// must be white itself.
             /// </summary>
-            public static bool HasBorder(Bitmap image, short size, bool flag)
+            public static bool HasBorder(Bitmap image, short size, bool white)
             {
                 Color corner = image.GetPixel(0, 0);
                 return FitsEdges(image, size)
-                    && (!flag || corner.ToArgb() == Color.White.ToArgb())
+                    && (!white || corner.ToArgb() == Color.White.ToArgb())
                     && EveryPixel(image, (x, y, color) => color == corner
                         || (x >= size && y >= size && x < image.Width - size && y < image.Height - size));
             }
 
 
             /// <summary>
-            /// The strips size wide along the right and bottom edges (with flag; left and top
-            /// without) are darker on average than the rest.
+            /// The strips size wide along the right and bottom edges (with rightAndBottom; left and
+            /// top without) are darker on average than the rest.
             /// </summary>
-            public static bool HasShadow(Bitmap image, short size, bool flag)
+            public static bool HasShadow(Bitmap image, short size, bool rightAndBottom)
             {
                 if (!FitsEdges(image, size))
                 {
@@ -155,7 +156,7 @@ namespace ImageColorProcessing
                 int shadowCount = 0;
                 EveryPixel(image, (x, y, color) =>
                 {
-                    bool inShadow = flag ? x >= image.Width - size || y >= image.Height - size : x < size || y < size;
+                    bool inShadow = rightAndBottom ? x >= image.Width - size || y >= image.Height - size : x < size || y < size;
                     if (inShadow)
                     {
                         shadow += Brightness(color);
@@ -604,21 +605,21 @@ namespace ImageColorProcessing
             }
 
             /// <summary>
-            /// A first x second copy of the image, bicubic with flag, nearest neighbour without;
-            /// null when either side is below 1.
+            /// A width x height copy of the image, bicubic or else nearest neighbour; null when
+            /// either side is below 1.
             /// </summary>
-            public static Bitmap Transform(Bitmap image, int first, int second, bool flag)
+            public static Bitmap Transform(Bitmap image, int width, int height, bool bicubic)
             {
-                if (first < 1 || second < 1)
+                if (width < 1 || height < 1)
                 {
                     return null;
                 }
-                Bitmap result = new Bitmap(first, second);
+                Bitmap result = new Bitmap(width, height);
                 using (Graphics graphics = Graphics.FromImage(result))
                 {
-                    graphics.InterpolationMode = flag ? InterpolationMode.HighQualityBicubic : InterpolationMode.NearestNeighbor;
+                    graphics.InterpolationMode = bicubic ? InterpolationMode.HighQualityBicubic : InterpolationMode.NearestNeighbor;
                     graphics.PixelOffsetMode = PixelOffsetMode.Half;
-                    graphics.DrawImage(image, new Rectangle(0, 0, first, second));
+                    graphics.DrawImage(image, new Rectangle(0, 0, width, height));
                 }
                 return result;
             }
@@ -644,19 +645,19 @@ namespace ImageColorProcessing
             }
 
             /// <summary>
-            /// Every pixel's red, green and blue, out of 1, are at most first, second and third.
+            /// Every pixel's red, green and blue, out of 1, are at most maxRed, maxGreen and maxBlue.
             /// </summary>
-            public static bool IsInColorRange(Bitmap image, double first, double second, double third)
+            public static bool IsInColorRange(Bitmap image, double maxRed, double maxGreen, double maxBlue)
             {
-                return EveryPixel(image, (x, y, color) => color.R / 255.0 <= first && color.G / 255.0 <= second && color.B / 255.0 <= third);
+                return EveryPixel(image, (x, y, color) => color.R / 255.0 <= maxRed && color.G / 255.0 <= maxGreen && color.B / 255.0 <= maxBlue);
             }
 
             /// <summary>
-            /// The square at (first, second) with side third lies inside the image.
+            /// The square at (x, y) with the given side lies inside the image.
             /// </summary>
-            public static bool ContainsRegion(Bitmap image, int first, int second, int third)
+            public static bool ContainsRegion(Bitmap image, int x, int y, int side)
             {
-                return third >= 1 && first >= 0 && second >= 0 && first + third <= image.Width && second + third <= image.Height;
+                return side >= 1 && x >= 0 && y >= 0 && x + side <= image.Width && y + side <= image.Height;
             }
 
             /// <summary>

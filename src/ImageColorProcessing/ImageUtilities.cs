@@ -414,7 +414,7 @@ namespace ImageColorProcessing
                 // The whole displacement map is filled before any pixel is changed, so every
                 // pixel's offset is fixed ahead of the second pass.
                 Offset[,] dspPt = new Offset[img.Height, img.Width];
-                int helper; // 특정 좌표의 화소 처리 여부 판단
+                int channel; // 특정 좌표의 화소 처리 여부 판단
                 int x, y;
 
                 for (y = 0; y < img.Height; ++y)
@@ -428,9 +428,9 @@ namespace ImageColorProcessing
                     }
                 }
 
-                byte red;
-                byte green;
-                byte blue;
+                byte firstSample;
+                byte secondSample;
+                byte thirdSample;
                 byte alpha;
                 byte[] clr = new byte[4];
 
@@ -449,13 +449,13 @@ namespace ImageColorProcessing
                     {
                         // The linear pixel index mod 3 cycles 0, 1, 2 along the image. It picks
                         // which channel byte is sampled from each of the three pixels read.
-                        helper = (img.Width * y + x) % 3;
+                        channel = (img.Width * y + x) % 3;
                         Marshal.Copy(
                             new IntPtr(imgData.Scan0.ToInt64() + imgData.Stride * y + x * 4),
                             clr,
                             0,
                             4);
-                        red = helper == 0 ? clr[0] : helper == 1 ? clr[1] : clr[2];
+                        firstSample = channel == 0 ? clr[0] : channel == 1 ? clr[1] : clr[2];
                         alpha = clr[3];
 
                         angRad = dspPt[y, x].Angle;
@@ -475,33 +475,33 @@ namespace ImageColorProcessing
                         // This read overwrites clr, so the current pixel's alpha was kept aside
                         // above and is written back with it.
                         Marshal.Copy(new IntPtr(imgData.Scan0.ToInt64() + imgData.Stride * dspY + dspX * 4), clr, 0, 4);
-                        green = helper == 0 ? clr[0] : helper == 1 ? clr[1] : clr[2];
+                        secondSample = channel == 0 ? clr[0] : channel == 1 ? clr[1] : clr[2];
 
                         dspX = dspX + dx;
                         dspY = dspY + dy;
 
                         Marshal.Copy(new IntPtr(imgData.Scan0.ToInt64() + imgData.Stride * dspY + dspX * 4), clr, 0, 4);
-                        blue = helper == 0 ? clr[0] : helper == 1 ? clr[1] : clr[2];
+                        thirdSample = channel == 0 ? clr[0] : channel == 1 ? clr[1] : clr[2];
 
                         // Cases 0 and 1 store the samples in the same order. Only case 2 puts the
                         // first sample in the last channel and the third in the first.
-                        if (helper == 0)
+                        if (channel == 0)
                         {
-                            clr[0] = red;
-                            clr[1] = green;
-                            clr[2] = blue;
+                            clr[0] = firstSample;
+                            clr[1] = secondSample;
+                            clr[2] = thirdSample;
                         }
-                        else if (helper == 1)
+                        else if (channel == 1)
                         {
-                            clr[0] = red;
-                            clr[1] = green;
-                            clr[2] = blue;
+                            clr[0] = firstSample;
+                            clr[1] = secondSample;
+                            clr[2] = thirdSample;
                         }
                         else
                         {
-                            clr[0] = blue;
-                            clr[1] = green;
-                            clr[2] = red;
+                            clr[0] = thirdSample;
+                            clr[1] = secondSample;
+                            clr[2] = firstSample;
                         }
                         clr[3] = alpha;
 
@@ -645,7 +645,8 @@ namespace ImageColorProcessing
             }
 
             /// <summary>
-            /// Every pixel's red, green and blue, out of 1, are at most maxRed, maxGreen and maxBlue.
+            /// Every pixel's red, green and blue, out of 1, are at most maxRed, maxGreen and
+            /// maxBlue.
             /// </summary>
             public static bool IsInColorRange(Bitmap image, double maxRed, double maxGreen, double maxBlue)
             {

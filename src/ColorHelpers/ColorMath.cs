@@ -25,15 +25,16 @@ namespace ColorHelpers
             return Mix(start, end, ClampToRange(percent, 100), 100);
         }
         /// <summary>
-        /// foreground painted over background with opacity (0..255); background's alpha is kept.
+        /// The foreground painted over the background with opacity (0..255); the background's alpha
+        /// is kept.
         /// </summary>
         public static Color Blend(Color background, Color foreground, int opacity)
         {
             return Color.FromArgb(background.A, LerpColor(background, foreground, opacity));
         }
         /// <summary>
-        /// color multiplied by tint channel by channel, reached by percent from color; color's alpha is
-        /// kept.
+        /// The color multiplied by tint channel by channel, reached by percent from color; color's
+        /// alpha is kept.
         /// </summary>
         public static Color Tint(Color color, Color tint, int percent)
         {
